@@ -1,0 +1,83 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class FlagClass
+{
+    public int timeStamp;
+    public bool[] stageFlags;
+    public int[] stageTalkLv;
+
+    //使用済みのイベントがリストに登録される
+    public System.Collections.Generic.List<EventName> waitEvent;
+    //取得したフラグメント(ステージでの取得分、イベントでの取得分)
+    public System.Collections.Generic.List<FlagmentInfo> gottenFlag;
+    //取得したTips
+    public System.Collections.Generic.List<TipsInfo> gottenTips;
+
+    //段階数
+    public int frontStage;
+    //遷移位置
+    public int stageNum;
+    //フォーカスの位置
+    public int focusNum;
+    //手数
+    public int turnCount;
+    //スコア
+    public int score;
+    //モード
+    public DuggerMode mode;
+
+    //謎めいた鍵
+    public int jzFlagment;
+
+    /// <summary>
+    /// Stages 0-2 start unlocked. frontStage -1 means no stage has been reached yet.
+    /// </summary>
+    public FlagClass()
+    {
+        timeStamp = 0;
+        stageFlags = new bool[]{true, true, true, false, false, false, false, false, false, false, false};
+        stageTalkLv = new int[11];
+        waitEvent = new System.Collections.Generic.List<EventName>();
+        gottenFlag = new System.Collections.Generic.List<FlagmentInfo>();
+        gottenTips = new System.Collections.Generic.List<TipsInfo>();
+
+        frontStage = -1;
+        stageNum = 0;
+        focusNum = 0;
+        turnCount = 0;
+        score = 0;
+
+        mode = DuggerMode.Deete;
+
+        jzFlagment = 0;
+    }
+
+    /// <summary>
+    /// Deep copy that fills in fixed-size arrays of 11, so an older, shorter save keeps its
+    /// defaults at the end. A longer source array throws.
+    /// </summary>
+    public FlagClass(FlagClass FlagClone)
+    {
+        timeStamp = FlagClone.timeStamp;
+        stageFlags = new bool[]{true, true, true, false, false, false, false, false, false, false, false};
+        stageTalkLv = new int[11];
+        //クローンの配列をstageFlags配列へクローンの配列の長さの分コピーする
+        Array.Copy(FlagClone.stageFlags, stageFlags, FlagClone.stageFlags.Length);
+        Array.Copy(FlagClone.stageTalkLv, stageTalkLv, FlagClone.stageTalkLv.Length);
+        waitEvent = new System.Collections.Generic.List<EventName>(FlagClone.waitEvent);
+        gottenFlag = new System.Collections.Generic.List<FlagmentInfo>(FlagClone.gottenFlag);
+        gottenTips = new System.Collections.Generic.List<TipsInfo>(FlagClone.gottenTips);
+
+        frontStage = FlagClone.frontStage;
+        stageNum = FlagClone.stageNum;
+        focusNum = FlagClone.focusNum;
+        turnCount = FlagClone.turnCount;
+        score = FlagClone.score;
+
+        mode = FlagClone.mode;
+
+        jzFlagment = FlagClone.jzFlagment;
+    }
+}
