@@ -1,6 +1,8 @@
 using UnityEngine;
 using System;
+using ES3Types;
 
+[ES3Serializable]
 [Serializable]
 public class FlagClass
 {

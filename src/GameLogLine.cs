@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
+using ES3Types;
 
+[ES3Serializable]
 [Serializable]
 public class GameLogLine
 { //やり直しログの保存

@@ -11,11 +11,20 @@ public class GimmickSetter : MonoBehaviour
     public GameObject linkPanel;
 
     /// <summary>
-    /// Only stage 7 gets its freeze gimmick added at runtime, and it is given the hub it needs
-    /// before its Start runs.
+    /// Stages 2, 6 and 7 get their gimmick (link, countdown, freeze) added at runtime, given the
+    /// hub it needs before its Start runs.
     /// </summary>
     void Start()
     {
+        if (GameFlags.curFlag().stageNum == 2)
+        {
+            Stage02Link = gameObject.AddComponent<Stage02Link>();
+            Stage02Link.UIHub = UIHub;
+        }
+        if (GameFlags.curFlag().stageNum == 6)
+        {
+            Stage06Count = gameObject.AddComponent<Stage06Count>();
+        }
         if (GameFlags.curFlag().stageNum == 7)
         {
             Stage07Freeze = gameObject.AddComponent<Stage07Freeze>();

@@ -196,7 +196,10 @@ public class GridController : MonoBehaviour
             
             for (int j = 0; j < blockNums.Length; j++)
             {
-                blockClone[i].cloneLine[j] = Instantiate(block,blockParent.transform);
+                // A digit places an item block (the iBlock of that number) and a lower-case letter
+                // a letter block showing that letter (stage 10's codes): nothing else placed them.
+                char mark = blockNums[j].Trim()[0];
+                blockClone[i].cloneLine[j] = Instantiate(char.IsDigit(mark) ? item : block,blockParent.transform);
                 var blockSetting = blockClone[i].cloneLine[j].GetComponent<BlockSetting>();
                 BlockCommon blockCommon = blockSetting.BlockCommon;
                 
@@ -213,11 +216,22 @@ public class GridController : MonoBehaviour
                 // counter: a counter of 3 adds 6.
                 blockSetting.lostMo += StageController.counter * 2;
                 
-                // Enum.Parse ignores case here and throws when a token is not a letter name,
-                // including an empty token from a trailing "_".
+                // Enum.Parse ignores case here, reads a digit as the letter of that value, and
+                // throws when a token is neither, including an empty token from a trailing "_".
                 blockSetting.rightNum =
                     (Alphabet) System.Enum.Parse(typeof (Alphabet), blockNums[j], true);
-                if (blockNums[j] == System.Enum.GetName(typeof(Alphabet), Alphabet.J))
+                if (char.IsDigit(mark))
+                {
+                    blockCommon.BlockAsset = iBlock[(int)blockSetting.rightNum];
+                    blockCommon.BlockCategory = BlockCategory.Item;
+                }
+                else if (char.IsLower(mark))
+                {
+                    blockCommon.BlockAsset = eBlock;
+                    blockCommon.BlockCategory = BlockCategory.Letter;
+                    blockSetting.blockNum = blockSetting.rightNum;
+                }
+                else if (blockNums[j] == System.Enum.GetName(typeof(Alphabet), Alphabet.J))
                 {
                     blockCommon.BlockAsset = sBlock[0];
                     blockCommon.BlockCategory = BlockCategory.JZ;

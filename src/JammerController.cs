@@ -68,7 +68,7 @@ public class JammerController : MonoBehaviour, IPointerClickHandler
         // waits for the clearFreeze event.
         if (StageController.UIHub.GimmickSetter.Stage07Freeze != null)
         {
-            StageController.TurnCount(c: true, jump: true);
+            StageController.TurnCount(true, true);
             StageController.PlaySE(delete);
             StageController.UIHub.GimmickSetter.Stage07Freeze.clearFreeze.AddListener(JammerClickSeed);
             return;
@@ -85,7 +85,7 @@ public class JammerController : MonoBehaviour, IPointerClickHandler
 
         if (BlockCommon.touchable && GridController.isActivated)
         {
-            StageController.TurnCount(c: true, jump: false);
+            StageController.TurnCount(true, false);
             // Score grows only while under the 999999999 cap. Each tap adds 10000 times the mode
             // value, so mode 2 gives 20000.
             if (StageController.stageScore < 999999999)

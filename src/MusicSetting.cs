@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
 using RedBlueGames.Tools.TextTyper;
-using Elringus.SpriteGlow;
 
 /// <summary>
 /// Persistent single music player: the first instance survives scene loads and any later copy

@@ -33,9 +33,9 @@ public class SecurePlay : MonoBehaviour
 
     private void NoiseSprite(BlockSetting block)
     {
-        // The damage sprite is only swapped while the grid is in Normal mode, so other modes keep
+        // The damage sprite is only swapped while the grid has no viewer mode, so other modes keep
         // their current sprite.
-        if (SecureActor.onGrid.mode == GridMode.Normal)
+        if (SecureActor.onGrid.mode == ViewerMode.None)
         {
             block.BlockCommon.blockRenderer.sprite = SecureActor.currentSecure.noiseBlock[(int)block.NoiseBlock.noise].damageImage[(int)block.startColor];
         }

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using System;
+using ES3Types;
 
 /// <summary>
 /// Settings kept apart from progress. The default volumes match the reset value used in
 /// VolumeTuner.
 /// </summary>
+[ES3Serializable]
 [Serializable]
 public class SideFlags
 {

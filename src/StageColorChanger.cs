@@ -1,5 +1,4 @@
 using DG.Tweening;
-using GameBase;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -87,7 +86,7 @@ public class StageColorChanger : MonoBehaviour
         if (cur != Secure.None) {
             // Secure.None is value 0 and takes the default branch, so Secures index 0 belongs to
             // the first real level.
-            var curSet = IroiroEvent.Secures[(int)cur-1];//0を飛ばして設定できる可能性があるから
+            var curSet = GameBase.IroiroEvent.Secures[(int)cur-1];//0を飛ばして設定できる可能性があるから
             materials[0].SetColor("_ZeroColor", curSet.ZeroColor);
             // For the background the "one" colour is the level's BGColor. For the transparent
             // material both colours are the zero colour, so those images show only the zero
@@ -165,13 +164,13 @@ public class StageColorChanger : MonoBehaviour
     /// With visual true, sprites keep their current visibility and only touchability changes.
     /// Touchable is set only on sprites that carry a BlockCommon.
     /// </summary>
-    public void SetBlockRendererActive(GridController grid, bool tf, bool visual = false) {
+    public void SetBlockRendererActive(GridController grid, bool isActive = true, bool visual = false) {
         if (grid != null && grid.gameObject.GetComponentsInChildren<SpriteRenderer>(true) is {} sprites) {
             foreach (var sprite in sprites) {
                 if (!visual)
-                    sprite.enabled = tf;
+                    sprite.enabled = isActive;
                 if (sprite.gameObject.GetComponent<BlockCommon>() != null)
-                    sprite.gameObject.GetComponent<BlockCommon>().touchable = tf;
+                    sprite.gameObject.GetComponent<BlockCommon>().touchable = isActive;
             }
         }
     }

@@ -340,7 +340,7 @@ public class StageController : MonoBehaviour
             {
                 // Scoring stops adding once the score reaches the 999999999 cap that FlagInit
                 // clamps to.
-                if ((block.NoiseBlock == null || block.NoiseBlock.noise != NoiseLevel.None) && stageScore < 999999999)
+                if ((block.NoiseBlock == null || block.NoiseBlock.noise != Noise.None) && stageScore < 999999999)
                 {
                     if (block.blockNum == block.rightNum)
                     {
@@ -656,6 +656,7 @@ public class StageController : MonoBehaviour
         }
 
         UIHub.texts[2].text = (GameFlags.curFlag().focusNum + 1).ToString("00") + "<size=16> / " + UIHub.TilePrefabs.Length.ToString("00") + "</size>";
+        UIHub.SecureActor.ActivateSetting();
     }
 
     private void DestroyHorrowGrok(int k)
@@ -773,6 +774,7 @@ public class StageController : MonoBehaviour
             }
             SEPlaying = false;
         }
+        SecureTurn();
     }
 
     private void SetKillCount()

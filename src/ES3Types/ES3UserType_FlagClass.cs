@@ -102,8 +102,8 @@ namespace ES3Types
         }
 
         /// <summary>
-        /// Fields the data lacks keep FlagClass's initialisers: stageFlags, stageTalkLv and the
-        /// lists null, numbers 0.
+        /// Fields the data lacks keep the values FlagClass's constructor gives: stages 0-2 open,
+        /// talk levels 0, empty lists, frontStage -1, mode Deete, other numbers 0.
         /// </summary>
         protected override object ReadObject<T>(ES3Reader reader)
         {

@@ -33,7 +33,7 @@ namespace ES3Types
                 {
                     case "timeLine":
                         // Replaces the whole dictionary. When the data has no timeLine, the empty
-                        // dictionary from the field initialiser stays.
+                        // dictionary from the constructor stays.
                         logLine.timeLine = reader.Read<Dictionary<global::EventName, global::FlagClass>>();
                         break;
                     default:

@@ -39,8 +39,9 @@ namespace ES3Types
         protected override void ReadObject<T>(ES3Reader reader, object obj)
         {
             var sideFlags = (global::SideFlags)obj;
-            // A setting missing from the data keeps the default of a new SideFlags: volumes and
-            // glyphSpeed 0, knownEvent, topScore and topTurn null, testClear false.
+            // A setting missing from the data keeps the default of a new SideFlags: volumes -3.219,
+            // glyphSpeed 0.02, screenRatio 1, knownEvent empty, 11 zeros in topScore and topTurn,
+            // testClear false.
             foreach (string propertyName in reader.Properties)
             {
                 switch (propertyName)

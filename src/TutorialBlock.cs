@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// One of stage 0's blocks placed in the scene. blockNum is the tutorial step (4 to 7) that lets
+/// it be tapped; block 8 ends the tutorial once cracked.
+/// </summary>
+public class TutorialBlock : MonoBehaviour
+{
+    public int blockNum;
+    public TutorialPlayer TutorialPlayer;
+    public BlockSetting BlockSetting;
+}
