@@ -58,6 +58,9 @@ namespace DG.Tweening
         private float waited;
         private float elapsed;
 
+        // Frame times add up with rounding errors; this much short of the mark counts as there.
+        private const float Epsilon = 1e-5f;
+
         internal Tween(float duration, UnityEngine.Object target)
         {
             this.duration = duration;
@@ -85,14 +88,15 @@ namespace DG.Tweening
             if (waited < delay)
             {
                 waited += deltaTime;
-                if (waited < delay)
+                if (waited + Epsilon < delay)
                     return;
-                deltaTime = waited - delay;
+                deltaTime = Math.Max(0f, waited - delay);
+                waited = delay;
             }
             if (!started)
                 Begin();
             elapsed += deltaTime;
-            if (elapsed >= duration)
+            if (elapsed + Epsilon >= duration)
                 Complete();
             else if (apply != null)
                 apply(elapsed / duration);

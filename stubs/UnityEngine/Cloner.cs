@@ -47,7 +47,7 @@ namespace UnityEngine
 
         static GameObject CloneHierarchy(GameObject src, Dictionary<object, object> map, List<(Component, Component)> pairs)
         {
-            var go = new GameObject(src.m_name, false) { m_activeSelf = src.m_activeSelf, tag = src.tag, layer = src.layer };
+            var go = new GameObject(src.m_name, false) { m_activeSelf = src.m_activeSelf, tag = src.tag };
             var t = (Transform)Activator.CreateInstance(src.m_transform.GetType(), true);
             t.CopyValuesFrom(src.m_transform);
             go.AttachTransform(t);

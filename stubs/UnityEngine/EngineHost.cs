@@ -20,10 +20,6 @@ namespace UnityEngine
         /// <summary>Every exception a script threw inside the engine's calls (logged, and the frame went
         /// on, as in the engine). Cleared by Reset.</summary>
         public static readonly List<Exception> Errors = new List<Exception>();
-        /// <summary>When true, a script exception inside the engine's calls is rethrown out of Step.</summary>
-        public static bool ThrowOnError;
-        /// <summary>Where engine messages (errors, refused coroutines) go; null for silence.</summary>
-        public static System.IO.TextWriter LogWriter = Console.Error;
 
         static readonly List<GameObject> s_gameObjects = new List<GameObject>();
         static readonly List<Behaviour> s_behaviours = new List<Behaviour>();
@@ -44,8 +40,8 @@ namespace UnityEngine
         public static IReadOnlyList<ScriptableObject> ScriptableObjects => s_scriptableObjects.Where(s => !s.m_destroyed).ToList();
 
         /// <summary>A prefab asset: a root outside every scene, never awake, never found, kept across
-        /// loads. Make its children with new GameObject, SetParent them under it, then add components
-        /// (or build it all inside Build, where nothing wakes until the end).</summary>
+        /// loads (a RectTransform in the list replaces the Transform). Objects SetParent under it are
+        /// part of it; components added to them afterwards run no message.</summary>
         public static GameObject NewPrefab(string name, params Type[] components)
         {
             var go = new GameObject(name, true) { m_isAsset = true };
@@ -53,9 +49,9 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>Runs host code with Awake/OnEnable held back, then wakes every active scene object
-        /// that is not awake yet, in creation order (as a scene load does).</summary>
-        public static void Build(Action build)
+        /// <summary>Runs the scene builder with Awake/OnEnable held back, then wakes every active scene
+        /// object that is not awake yet, in creation order (as a scene load does).</summary>
+        internal static void Build(Action build)
         {
             s_suspend++;
             try { build(); }
@@ -66,22 +62,6 @@ namespace UnityEngine
                     foreach (var go in s_gameObjects.ToArray())
                         if (go.activeInHierarchy) Wake(go);
             }
-        }
-
-        /// <summary>Calls the [RuntimeInitializeOnLoadMethod] static methods of the assembly.</summary>
-        public static void RunInitializeOnLoadMethods(Assembly assembly)
-        {
-            foreach (var t in assembly.GetTypes())
-                foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false) && m.GetParameters().Length == 0)
-                        m.Invoke(null, BindingFlags.DoNotWrapExceptions, null, null, null);
-        }
-
-        /// <summary>Runs frames until `seconds` of unscaled time have gone by.</summary>
-        public static void Run(float seconds)
-        {
-            double end = s_unscaledTime + seconds;
-            do Step(); while (s_unscaledTime + TimeEpsilon < end);
         }
 
         /// <summary>One frame of 1/Application.targetFrameRate seconds (1/60 while unset): Start for new
@@ -135,6 +115,7 @@ namespace UnityEngine
             s_frameCount = 0;
             s_suspend = 0;
             Errors.Clear();
+            s_logged.Clear();
             ResetAll?.Invoke();
         }
 
@@ -142,7 +123,6 @@ namespace UnityEngine
         internal static void RegisterGameObject(GameObject go) => s_gameObjects.Add(go);
         internal static void RegisterComponent(Component c) { if (c is Behaviour b) s_behaviours.Add(b); }
         internal static void RegisterScriptableObject(ScriptableObject so) => s_scriptableObjects.Add(so);
-        internal static IEnumerable<GameObject> AllGameObjects => s_gameObjects.Where(g => !g.m_destroyed);
 
         // ---------------- lifecycle ----------------
         /// <summary>Awake (once) and OnEnable for the behaviours of an active object, unless held back.</summary>
@@ -236,9 +216,8 @@ namespace UnityEngine
             if (e is TargetInvocationException tie && tie.InnerException != null) e = tie.InnerException;
             if (Errors.Count < 1000) Errors.Add(e);
             if (s_logged.Add(where + e.Message)) Log($"{where}: {e}");
-            if (ThrowOnError) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
         }
-        internal static void Log(string message) => LogWriter?.WriteLine("[engine] " + message);
+        internal static void Log(string message) => Console.Error.WriteLine("[engine] " + message);
 
         // ---------------- destruction ----------------
         internal static void ScheduleDestroy(Object obj, float t)

@@ -70,8 +70,7 @@ namespace UnityEngine
             if (m_destroyed) return null;
             if (type == typeof(Transform)) return m_transform;
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var need in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (need != null && need != type && GetComponent(need) == null) AddComponent(need);
+                if (req.m_Type0 != type && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             if (type == typeof(RectTransform))
             {
                 if (m_transform is RectTransform rt) return rt;
