@@ -54,7 +54,7 @@ public static class Make
     {
         var image = Image(name, parent, null, active);
         var button = image.gameObject.AddComponent<Button>();
-        if (onClick != null) button.onClick.AddListener(onClick);
+        if (onClick != null) button.onClick.AddPersistentListener(onClick);
         if (label != null) Text(name + "Label", image.transform, label);
         return button;
     }

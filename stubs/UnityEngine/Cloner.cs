@@ -127,6 +127,7 @@ namespace UnityEngine
             {
                 var e = (UnityEventBase)Activator.CreateInstance(type, true);
                 map[v] = e;
+                foreach (var call in ev.m_persistent) e.m_persistent.Add(Rebind(call, map));
                 foreach (var call in ev.m_calls) e.m_calls.Add(Rebind(call, map));
                 return e;
             }

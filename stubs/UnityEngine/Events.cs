@@ -1,8 +1,9 @@
 // Stand-in for Unity's UnityEngine.Events (UnityAction, UnityEvent, UnityEvent<T0>, UnityEventBase):
-// plain lists of delegates. Listeners added by the host stand for the inspector's persistent calls,
-// so Instantiate copies them, pointed at the clone's matching objects.
+// plain lists of delegates. Persistent calls (the inspector's, added by the host) run first and stay
+// through RemoveAllListeners; Instantiate copies both lists, pointed at the clone's matching objects.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Events
 {
@@ -13,14 +14,14 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
+        internal List<Delegate> m_persistent = new List<Delegate>();
         internal List<Delegate> m_calls = new List<Delegate>();
 
         protected void AddCall(Delegate call) { if (call != null) m_calls.Add(call); }
         protected void RemoveCall(Delegate call) => m_calls.RemoveAll(d => d.Equals(call));
-        protected Delegate[] Calls => m_calls.ToArray();
+        protected void AddPersistentCall(Delegate call) => m_persistent.Add(call);
+        protected Delegate[] Calls => m_persistent.Concat(m_calls).ToArray();
         public void RemoveAllListeners() => m_calls.Clear();
-        /// <summary>How many listeners it has (host and tests).</summary>
-        public int ListenerCount => m_calls.Count;
     }
 
     [Serializable]
@@ -28,6 +29,8 @@ namespace UnityEngine.Events
     {
         public UnityEvent() { }
         public void AddListener(UnityAction call) => AddCall(call);
+        /// <summary>The inspector's wiring (host): a call RemoveAllListeners keeps.</summary>
+        public void AddPersistentListener(UnityAction call) => AddPersistentCall(call);
         public void RemoveListener(UnityAction call) => RemoveCall(call);
         public void Invoke() { foreach (var d in Calls) ((UnityAction)d)(); }
     }
