@@ -158,6 +158,15 @@ public class EventStarter : MonoBehaviour
         skipPanel.SetActive(tf);
     }
 
+    /// <summary>
+    /// The skip panel's confirm button: Update ends the event, and a talk in progress ends its wait.
+    /// </summary>
+    public void SkipEvent()
+    {
+        EventActionRouter.TalkController.skippable = true;
+        GameTemp.skip = true;
+    }
+
     public void EndTest()
     {
         GameFlags.sideFlags.testClear = true;
