@@ -9,4 +9,16 @@ public class TutorialBlock : MonoBehaviour
     public int blockNum;
     public TutorialPlayer TutorialPlayer;
     public BlockSetting BlockSetting;
+
+    /// <summary>
+    /// Wired to the block's BlockSetting.TapBlock on blocks 4 to 6 (nothing else used
+    /// TutorialPlayer): a tap that dug the block its step opened moves the tutorial on a step.
+    /// </summary>
+    public void NextStep()
+    {
+        if (BlockSetting.BlockCommon.touchable)
+        {
+            TutorialPlayer.TutorialCoroutine(blockNum + 1);
+        }
+    }
 }

@@ -116,7 +116,9 @@ public class TutorialPlayer : MonoBehaviour
         }
         foreach (var block in tutorialBlock)
         {
-            if (block.blockNum == i)
+            // Step 7 also opens block 8, whose crack ends the tutorial (BlockSetting.DuggerCrack):
+            // nothing else made it touchable.
+            if (block.blockNum == i || i == 7 && block.blockNum == 8)
             {
                 block.BlockSetting.BlockCommon.touchable = true;
             }
