@@ -147,7 +147,7 @@ public static class GameData
     {
         var prefab = Make.Prefab("TipsBalloon", ui: true);
         prefab.AddComponent<Image>();
-        prefab.AddComponent<Button>().onClick.AddListener(prefab.AddComponent<CloseButton>().CloseBalloon);
+        prefab.AddComponent<Button>().onClick.AddPersistentListener(prefab.AddComponent<CloseButton>().CloseBalloon);
         Make.Text("BalloonText", prefab.transform);
         return prefab;
     }

@@ -149,7 +149,7 @@ public static class StagePrefabs
             var tutorialBlock = go.AddComponent<TutorialBlock>();
             tutorialBlock.blockNum = num;
             tutorialBlock.BlockSetting = setting;
-            if (num < 7) setting.TapBlock.AddListener(tutorialBlock.NextStep);
+            if (num < 7) setting.TapBlock.AddPersistentListener(tutorialBlock.NextStep);
             grid.blockClone[y].cloneLine[x] = go;
             commons.Add(setting.BlockCommon);
         }

@@ -118,7 +118,7 @@ public static class StageScene
         var consoleLine = Make.Text("ConsoleLine", consoleEx.transform);
         Make.Button("CloseConsoleLog", consoleEx.transform, () => consoleEx.SetActive(false));
         var consoleButton = Make.Button("ConsoleLog", hud, () => consoleEx.SetActive(true));
-        consoleButton.onClick.AddListener(logger.SetLogEx);
+        consoleButton.onClick.AddPersistentListener(logger.SetLogEx);
 
         // ---- talk: the controller, and the window SSTalk types into ----
         var talkObj = Make.UI("Talk", ui);
