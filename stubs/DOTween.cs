@@ -1,7 +1,6 @@
 // Stand-in for DOTween (DG.Tweening) and its UI and TextMesh Pro modules: plain, in memory. Tweens
 // sit in one list and move their values linearly on each engine frame (EngineHost.FrameTick) by
-// Time.deltaTime, or by Time.unscaledDeltaTime when they ignore the time scale. The list is emptied
-// by EngineHost.ResetAll.
+// Time.deltaTime, or by Time.unscaledDeltaTime when they ignore the time scale.
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
@@ -135,7 +134,6 @@ namespace DG.Tweening
         static DOTween()
         {
             EngineHost.FrameTick += StepAll;
-            EngineHost.ResetAll += DropAll;
         }
 
         public static TweenerCore<float, float, FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
@@ -214,13 +212,6 @@ namespace DG.Tweening
                     EngineHost.LogException(e, "DOTween");
                 }
             }
-        }
-
-        private static void DropAll()
-        {
-            foreach (Tween tween in tweens)
-                tween.active = false;
-            tweens.Clear();
         }
     }
 

@@ -38,11 +38,6 @@ namespace UnityEngine
     public class AudioListener : Behaviour
     {
         public static float volume = 1f;
-
-        static AudioListener()
-        {
-            EngineHost.ResetAll += () => volume = 1f;
-        }
     }
 }
 

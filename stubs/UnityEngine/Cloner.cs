@@ -22,24 +22,17 @@ namespace UnityEngine
 
         internal static bool IsEngineType(Type t) => t.Assembly == EngineAssembly;
 
-        internal static Object Instantiate(Object original, Transform parent, bool hasPose, Vector3 position, Quaternion rotation, bool worldPositionStays)
+        internal static Object Instantiate(Object original, Transform parent, bool hasPose, Vector3 position, bool worldPositionStays)
         {
             if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            var srcGo = original as GameObject ?? (original as Component)?.m_gameObject;
-            if (srcGo is null)
-            {
-                var copy = CloneAsset(original);
-                copy.m_name = original.m_name + "(Clone)";
-                return copy;
-            }
-
+            var srcGo = (GameObject)original;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var pairs = new List<(Component src, Component dst)>();
             var clone = CloneHierarchy(srcGo, map, pairs);
             foreach (var (src, dst) in pairs) CopyComponent(src, dst, map);
             clone.m_name = srcGo.m_name + "(Clone)";
             if (parent is not null) clone.m_transform.Reparent(parent, worldPositionStays);
-            if (hasPose) { clone.m_transform.position = position; clone.m_transform.rotation = rotation; }
+            if (hasPose) clone.m_transform.position = position;
             foreach (var g in clone.m_transform.Subtree().ToArray())
                 if (g.activeInHierarchy) EngineHost.Wake(g);
             return (Object)map[original];
@@ -77,18 +70,6 @@ namespace UnityEngine
             if (src is Behaviour sb) ((Behaviour)dst).m_enabled = sb.m_enabled;
             CopyFields(src, dst, map, 0);
             if (!IsEngineType(dst.GetType())) ApplySerializedDefaults(dst);
-        }
-
-        static Object CloneAsset(Object original)
-        {
-            if (original is ScriptableObject && !IsEngineType(original.GetType()))
-            {
-                var so = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, so, new Dictionary<object, object>(ReferenceEqualityComparer.Instance), 0);
-                ApplySerializedDefaults(so);
-                return so;
-            }
-            return original.ShallowCopy();
         }
 
         /// <summary>Copies the fields of every class from the object's own up to (not into) the engine base classes.</summary>

@@ -14,7 +14,6 @@ namespace UnityEngine
         public Transform transform => m_gameObject?.m_transform;
 
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-        public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => m_gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>(false);

@@ -1,6 +1,6 @@
 // Stand-in for Unity's coroutines (Coroutine, YieldInstruction, WaitForSeconds, WaitForEndOfFrame,
 // CustomYieldInstruction, WaitUntil, WaitWhile): plain, in memory, resumed by EngineHost.Step.
-// A routine may yield null (next frame), WaitForSeconds (scaled time), WaitForEndOfFrame, WaitUntil/WaitWhile, a Coroutine (waits for its end) or another IEnumerator
+// A routine may yield null (next frame), WaitForSeconds (scaled time), WaitForEndOfFrame, WaitUntil/WaitWhile or another IEnumerator
 // (run at once, to its end, before the outer one goes on).
 using System;
 using System.Collections;
@@ -18,12 +18,9 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
     }
 
     public sealed class WaitUntil : CustomYieldInstruction
@@ -42,7 +39,7 @@ namespace UnityEngine
 
     public sealed class Coroutine : YieldInstruction
     {
-        internal enum Wait { Frame, Seconds, EndOfFrame, Custom, Other }
+        internal enum Wait { Frame, Seconds, EndOfFrame, Custom }
         internal MonoBehaviour m_owner;
         internal IEnumerator m_root;
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
@@ -51,7 +48,6 @@ namespace UnityEngine
         internal int m_frame;          // the frame it yielded in
         internal double m_until;       // scaled time for WaitForSeconds
         internal CustomYieldInstruction m_custom;
-        internal Coroutine m_other;
 
         internal Coroutine() { }
         internal void Stop() { m_finished = true; m_stack.Clear(); }
@@ -66,7 +62,6 @@ namespace UnityEngine
                 case Wait.Frame: return now > m_frame;
                 case Wait.Seconds: return now > m_frame && EngineHost.s_time + EngineHost.TimeEpsilon >= m_until;
                 case Wait.Custom: return now > m_frame && !Coroutines.Guard(() => m_custom.keepWaiting, this, true);
-                case Wait.Other: return m_other.m_finished;
                 default: return false;
             }
         }
@@ -88,7 +83,6 @@ namespace UnityEngine
                     case WaitForSeconds w: m_wait = Wait.Seconds; m_until = EngineHost.s_time + w.m_Seconds; return;
                     case WaitForEndOfFrame: m_wait = Wait.EndOfFrame; return;
                     case CustomYieldInstruction c: m_wait = Wait.Custom; m_custom = c; return;
-                    case Coroutine other: m_wait = Wait.Other; m_other = other; return;
                     case IEnumerator nested: m_stack.Push(nested); continue;
                     default: m_wait = Wait.Frame; return;
                 }
@@ -123,8 +117,6 @@ namespace UnityEngine
         {
             foreach (var co in Running) if (co.m_owner == (object)owner) co.Stop();
         }
-
-        internal static void Clear() { foreach (var co in Running) co.Stop(); Running.Clear(); }
 
         /// <summary>A script exception ends the coroutine, is logged, and the frame goes on.</summary>
         internal static bool Guard(Func<bool> f, Coroutine co, bool onError)

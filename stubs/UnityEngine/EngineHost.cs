@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's player loop: plain, in memory. Not an engine class: this is the
-// host API the player and the tests drive (see stubs/CONTRACT.md). It keeps the live objects, runs
-// the lifecycle messages and the frames, and destroys objects and loads scenes at the end of a frame.
+// host API the player and the tests drive. It keeps the live objects, runs the lifecycle messages
+// and the frames, and destroys objects and loads scenes at the end of a frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,10 +15,8 @@ namespace UnityEngine
         public static Action<string> SceneBuilder;
         /// <summary>Raised once a frame after coroutines and before LateUpdate (DOTween steps its tweens here).</summary>
         public static event Action FrameTick;
-        /// <summary>Raised by Reset (DOTween drops its tweens, TextTyper etc.).</summary>
-        public static event Action ResetAll;
         /// <summary>Every exception a script threw inside the engine's calls (logged, and the frame went
-        /// on, as in the engine). Cleared by Reset.</summary>
+        /// on, as in the engine).</summary>
         public static readonly List<Exception> Errors = new List<Exception>();
 
         static readonly List<GameObject> s_gameObjects = new List<GameObject>();
@@ -28,7 +26,7 @@ namespace UnityEngine
         static int s_suspend;
         static bool s_inStep;
 
-        internal static double s_time, s_unscaledTime;
+        internal static double s_time;
         internal static float s_deltaTime, s_unscaledDeltaTime, s_timeScale = 1f;
         internal static int s_frameCount;
         internal const double TimeEpsilon = 1e-5;
@@ -76,7 +74,6 @@ namespace UnityEngine
                 float dt = Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : 1f / 60f;
                 s_frameCount++;
                 s_unscaledDeltaTime = dt;
-                s_unscaledTime += dt;
                 s_deltaTime = dt * s_timeScale;
                 s_time += s_deltaTime;
 
@@ -93,30 +90,6 @@ namespace UnityEngine
                 s_gameObjects.RemoveAll(g => g.m_destroyed);
             }
             finally { s_inStep = false; }
-        }
-
-        /// <summary>Destroys every object at once (DontDestroyOnLoad ones and prefab assets too, with
-        /// OnDisable/OnDestroy), clears time, timeScale, the active scene, pending loads and destroys,
-        /// coroutines, the ScriptableObject registry and Errors; raises ResetAll.</summary>
-        public static void Reset()
-        {
-            foreach (var go in s_gameObjects.ToArray())
-                if (!go.m_destroyed && go.m_transform.m_parent is null) DestroyNow(go);
-            s_gameObjects.Clear();
-            s_behaviours.Clear();
-            s_scriptableObjects.Clear();
-            s_pendingDestroy.Clear();
-            Coroutines.Clear();
-            SceneManagement.SceneManager.ResetState();
-            EventSystems.EventSystem.s_systems.Clear();
-            s_time = s_unscaledTime = 0;
-            s_deltaTime = s_unscaledDeltaTime = 0;
-            s_timeScale = 1f;
-            s_frameCount = 0;
-            s_suspend = 0;
-            Errors.Clear();
-            s_logged.Clear();
-            ResetAll?.Invoke();
         }
 
         // ---------------- registry ----------------

@@ -40,7 +40,6 @@ namespace UnityEngine.Events
     {
         public UnityEvent() { }
         public void AddListener(UnityAction<T0> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
         public void Invoke(T0 arg0) { foreach (var d in Calls) ((UnityAction<T0>)d)(arg0); }
     }
 }

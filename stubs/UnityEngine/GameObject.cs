@@ -15,7 +15,6 @@ namespace UnityEngine
         internal bool m_dontDestroy;   // meaningful on a root: kept across scene loads
         string m_tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
         public GameObject(string name, params Type[] components) : this(name, true)
         {
@@ -35,7 +34,6 @@ namespace UnityEngine
         }
 
         public Transform transform => m_transform;
-        public GameObject gameObject => this;
         public string tag { get => m_tag; set => m_tag = value ?? "Untagged"; }
 
         internal GameObject RootObject { get { var t = m_transform; while (t.m_parent is not null) t = t.m_parent; return t.m_gameObject; } }
@@ -68,12 +66,10 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (m_destroyed) return null;
-            if (type == typeof(Transform)) return m_transform;
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (req.m_Type0 != type && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             if (type == typeof(RectTransform))
             {
-                if (m_transform is RectTransform rt) return rt;
                 var r = new RectTransform();
                 m_transform.MoveTo(r);
                 return r;

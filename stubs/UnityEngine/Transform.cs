@@ -1,6 +1,6 @@
-// Stand-in for Unity's UnityEngine.Transform and RectTransform: plain, in memory, no rotation or
-// scale in the maths. A world position is the parent's position plus the local one; an anchored
-// position is the local x and y.
+// Stand-in for Unity's UnityEngine.Transform and RectTransform (and UnityException, which GetChild
+// throws): plain, in memory, no rotation or scale in the maths. A world position is the parent's
+// position plus the local one; an anchored position is the local x and y.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,7 +10,6 @@ namespace UnityEngine
         internal Transform m_parent;
         internal readonly List<Transform> m_children = new List<Transform>();
         internal Vector3 m_localPosition;
-        internal Quaternion m_localRotation = Quaternion.identity;
         internal Vector3 m_localScale = Vector3.one;
 
         internal Transform() { }
@@ -22,20 +21,18 @@ namespace UnityEngine
             set => m_localPosition = m_parent is null ? value : value - m_parent.position;
         }
         public Vector3 localScale { get => m_localScale; set => m_localScale = value; }
-        public Quaternion rotation { get => m_localRotation; set => m_localRotation = value; }
 
         public Vector3 InverseTransformPoint(Vector3 worldPoint) => worldPoint - position;
 
         // ---- hierarchy ----
-        public Transform parent { get => m_parent; set => SetParent(value, true); }
-        public void SetParent(Transform parent) => SetParent(parent, true);
-        public void SetParent(Transform parent, bool worldPositionStays)
+        public Transform parent => m_parent;
+        public void SetParent(Transform parent)
         {
             if (ReferenceEquals(parent, m_parent) || m_destroyed) return;
             for (var p = parent; p is not null; p = p.m_parent)
                 if (ReferenceEquals(p, this)) throw new System.InvalidOperationException("A transform cannot be parented under itself.");
             var go = m_gameObject;
-            EngineHost.ChangeActivation(go, () => Reparent(parent, worldPositionStays));
+            EngineHost.ChangeActivation(go, () => Reparent(parent, true));
         }
 
         /// <summary>Moves this transform, without lifecycle calls.</summary>
@@ -76,7 +73,6 @@ namespace UnityEngine
         internal virtual void CopyValuesFrom(Transform src)
         {
             m_localPosition = src.m_localPosition;
-            m_localRotation = src.m_localRotation;
             m_localScale = src.m_localScale;
         }
 
@@ -113,7 +109,6 @@ namespace UnityEngine
 
     public class UnityException : System.Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
     }
 }
