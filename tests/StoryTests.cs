@@ -127,8 +127,8 @@ public class StoryTests
 
         Player.Run("tap Tips");
         look = Player.Look();
-        Assert.Contains("text TipsItemName: アンカー", look);
-        Assert.Contains("text TipsItemName: デブリ", look);
+        Assert.Contains("text TipsRowName: アンカー", look);
+        Assert.Contains("text TipsRowName: デブリ", look);
     });
 
     [Fact]
@@ -271,7 +271,7 @@ public class StoryTests
         Assert.Equal(2, GameFlags.curFlag().gottenTips.Count);
         Assert.Equal(2, look.Split('\n').Count(l => l.StartsWith("tap TipsBalloon(Clone)")));
         Player.Run("tap Tips");
-        Assert.Equal(2, Player.Look().Split('\n').Count(l => l.StartsWith("text TipsItemName")));
+        Assert.Equal(2, Player.Look().Split('\n').Count(l => l.StartsWith("text TipsRowName")));
     });
 
     [Fact]

@@ -199,7 +199,17 @@ public static class HomeScene
         tips.HomeController = home;
         tips.tipsHomeObj = parent;
 
-        var list = Make.UI("TipsList", parent.transform);
+        TipsViews(tips, parent.transform);
+        Aid("TipsUp", parent.transform, () => tips.MoveScroll(1));
+        Aid("TipsDown", parent.transform, () => tips.MoveScroll(-1));
+        return tips;
+    }
+
+    /// <summary>TipsHome's list (tipsObj[0], a scroll of TipsRow entries) and detail (tipsObj[1]):
+    /// Home and Call both hold one.</summary>
+    public static void TipsViews(TipsHome tips, Transform parent)
+    {
+        var list = Make.UI("TipsList", parent);
         tips.tipsScroll = Scroll("TipsScroll", list.transform, 40, out tips.listParent);
         var row = Make.Prefab("TipsRow", true);
         row.AddComponent<Image>();
@@ -208,15 +218,11 @@ public static class HomeScene
         rowScript.nameText = Make.Text("TipsRowName", row.transform);
         tips.listObj = row;
 
-        var detail = Make.UI("TipsDetail", parent.transform, false);
+        var detail = Make.UI("TipsDetail", parent, false);
         tips.tipsImage = Make.Image("TipsImage", detail.transform);
         tips.tipsName = Make.Text("TipsName", detail.transform);
         tips.tipsText = Make.Text("TipsText", detail.transform);
         tips.tipsObj = new[] { list, detail };
-
-        Aid("TipsUp", parent.transform, () => tips.MoveScroll(1));
-        Aid("TipsDown", parent.transform, () => tips.MoveScroll(-1));
-        return tips;
     }
 
     static MessageWindow BuildMessageWindow(HomeController home, Transform parent)

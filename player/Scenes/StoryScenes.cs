@@ -1,7 +1,6 @@
 // The story scenes as the engine would load them: Call (an event or a replay), Catch (the card of
 // the next stage), Chat (questions to Dee) and the credits. Each builder makes the objects, sets the
 // fields the scripts look up and wires the buttons; the engine wakes them once the scene is built.
-using System.Reflection;
 using RedBlueGames.Tools.TextTyper;
 using SnapScroll;
 using TMPro;
@@ -103,36 +102,15 @@ public static class StoryScenes
         starter.TipsHome = MakeTipsHome(talkCanvas.transform);
     }
 
-    /// <summary>The tips gotten so far: a list (tipsObj[0]) and a page (tipsObj[1]) in a panel the
-    /// Tips button opens. TipsHome stays on an active object so TipsSetter finds it.</summary>
+    /// <summary>The tips gotten so far, in a panel the Tips button opens. TipsHome stays on an
+    /// active object so TipsSetter finds it.</summary>
     static TipsHome MakeTipsHome(Transform parent)
     {
         var home = Make.UI("TipsHome", parent).AddComponent<TipsHome>();
         Make.Button("Tips", home.transform, () => home.TipsActivate(true), "Tips");
         home.tipsHomeObj = Make.UI("TipsPanel", home.transform, false);
         Make.Button("TipsClose", home.tipsHomeObj.transform, () => home.TipsActivate(false), "Close");
-
-        var list = Make.UI("TipsList", home.tipsHomeObj.transform);
-        home.tipsScroll = list.AddComponent<SnapScrollView>();
-        // The serializer makes the scroll's tween object, as for any [Serializable] field.
-        typeof(SnapScrollView).GetField("tween", BindingFlags.Instance | BindingFlags.NonPublic)
-            .SetValue(home.tipsScroll, new TweenAnchorPosition());
-        home.listParent = Make.UI("TipsContent", list.transform).GetComponent<RectTransform>();
-        home.tipsScroll.content = home.listParent;
-
-        var page = Make.UI("TipsPage", home.tipsHomeObj.transform, false);
-        home.tipsName = Make.Text("TipsName", page.transform);
-        home.tipsText = Make.Text("TipsText", page.transform);
-        home.tipsImage = Make.Image("TipsImage", page.transform);
-        home.tipsObj = new[] { list, page };
-
-        // One entry of the list.
-        var item = Make.Prefab("TipsItem", true);
-        item.AddComponent<Image>();
-        var entry = item.AddComponent<TipsObj>();
-        entry.btn = item.AddComponent<Button>();
-        entry.nameText = Make.Text("TipsItemName", item.transform);
-        home.listObj = item;
+        HomeScene.TipsViews(home, home.tipsHomeObj.transform);
         return home;
     }
 
