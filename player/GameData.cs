@@ -11,13 +11,13 @@
 //   stage 9 -> 対話_あるいは示唆 (Home, queues 突入_オンプ: the install dialog) -> 突入_オンプ (Stage 10)
 //   stage 10, Eta -> 回想_イータとフェリカ -> choice_Alt -> ExecuteAlt -> ExecuteCtl (Call, each
 //   queuing the next) -> ExecuteCtl (EndCredit) -> credits -> ハッピーエンド (TestEnd)
-// Stage talk files: block 0 opening, 1 end (the Start hook), 2 final (Eta's, stage 10); on stages 0
-// and 1 blocks 3 to 14 are the talks of hooks Retry to EV_ExecuteDee (hook + 2); stage 0's blocks 15
-// to 25 are tutorial steps 0 to 10; stage 2's blocks 3 to 6 are its event steps (taps02) 0 to 3.
+// Stage talk files: block 0 opening, 1 end (the Start hook), 2 final (Eta's, stage 10; a filler on
+// stages 0 to 2); on stages 0 and 1 blocks 3 to 14 are the talks of hooks Retry to EV_ExecuteDee
+// (hook + 2); stage 0's blocks 15 to 25 are tutorial steps 0 to 10; stage 2's blocks 3 to 6 are its
+// event steps (taps02) 0 to 3.
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static class GameData
@@ -80,10 +80,8 @@ public static class GameData
         scene.moveType = move;
         scene.nextEvent = next;
         scene.nextStage = nextStage;
-        scene.route = Route.NA;
         scene.bgm = bgm;
         scene.isMonologue = monologue;
-        scene.face = new Vector3Int(0, 0, 0);
         scene.detail = Make.Asset($"scenario/{file}.txt");
         return scene;
     }
@@ -152,8 +150,8 @@ public static class GameData
         return prefab;
     }
 
-    /// <summary>Sprites indexed by count entries (colour or noise), each with images entries.</summary>
-    static BlockInfo[] Infos(string name, int count, int images) =>
+    /// <summary>Sprites indexed by count entries (colour, noise, image), each with images entries.</summary>
+    public static BlockInfo[] Infos(string name, int count, int images) =>
         Enumerable.Range(0, count).Select(i => new BlockInfo { damageImage = Make.Sprites($"{name}{i}_", images) }).ToArray();
 
     const int Colours = 5;   // BlockType values, indexing sprites by start colour
@@ -232,7 +230,6 @@ public static class GameData
             stage.stageOrder = i;
             stage.stageName = StageNames[i];
             stage.turnLimit = TurnLimits[i];
-            stage.stageDetail = EyeCatchTexts[i];
             stage.stageMusic = new[] { Make.Clip($"stage{i:00}") };
             stage.stageTalk = new TalkFiles { fileSet = new[] { Make.Asset($"talk/stage{i:00}.txt") } };
             stage.stageTalkEvent = Enumerable.Range(0, 15).Select(h => Hook(i, h)).ToArray();
@@ -256,6 +253,6 @@ public static class GameData
     static StageTalkEvent Hook(int stage, int h)
     {
         int block = h == (int)HookWard.Start ? 1 : stage < 2 && h <= (int)HookWard.EV_ExecuteDee ? h + 2 : -1;
-        return new StageTalkEvent { hookNum = h, start = block, end = block, hookEvent = new UnityEvent() };
+        return new StageTalkEvent { start = block, end = block };
     }
 }

@@ -42,19 +42,15 @@ public static class Make
         return t;
     }
 
-    public static Image Image(string name, Transform parent, Sprite sprite = null, bool active = true)
-    {
-        var image = UI(name, parent, active).AddComponent<Image>();
-        image.sprite = sprite;
-        return image;
-    }
+    public static Image Image(string name, Transform parent, bool active = true) =>
+        UI(name, parent, active).AddComponent<Image>();
 
     /// <summary>A button (an Image and a Button) whose onClick calls the given method, with an optional label.</summary>
     public static Button Button(string name, Transform parent, UnityAction onClick, string label = null, bool active = true)
     {
-        var image = Image(name, parent, null, active);
+        var image = Image(name, parent, active);
         var button = image.gameObject.AddComponent<Button>();
-        if (onClick != null) button.onClick.AddPersistentListener(onClick);
+        button.onClick.AddPersistentListener(onClick);
         if (label != null) Text(name + "Label", image.transform, label);
         return button;
     }

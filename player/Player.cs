@@ -4,7 +4,6 @@
 //   tap NAME | tap X Y | click | wait S | look
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -69,7 +68,7 @@ public static class Player
                 output = Tap(words.Length > 1 ? words[1] : "");
                 break;
             case "click":
-                ClickAction()?.Press();
+                UnityEngine.Object.FindAnyObjectByType<PlayerInput>().actions.FindAction("Click").Press();
                 break;
             case "wait":
                 Wait(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
@@ -92,12 +91,6 @@ public static class Player
     {
         int frames = Mathf.Max(1, (int)Math.Round(seconds * Application.targetFrameRate));
         for (int i = 0; i < frames; i++) EngineHost.Step();
-    }
-
-    static InputAction ClickAction()
-    {
-        var input = UnityEngine.Object.FindAnyObjectByType<PlayerInput>();
-        return input == null ? null : input.actions.FindAction("Click");
     }
 
     /// <summary>Active objects that take taps: buttons and pointer handlers.</summary>
@@ -139,7 +132,7 @@ public static class Player
         {
             // World objects are reached through the camera's raycaster, which the game turns off.
             var raycaster = UnityEngine.Object.FindAnyObjectByType<Physics2DRaycaster>();
-            if (raycaster == null || !raycaster.enabled) return false;
+            if (!raycaster.enabled) return false;
         }
         var data = new PointerEventData(EventSystem.current);
         bool handled = false;

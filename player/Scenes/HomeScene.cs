@@ -13,9 +13,7 @@ public static class HomeScene
 {
     public static void Build()
     {
-        var canvas = Make.UI("HomeCanvas");
-        canvas.AddComponent<Canvas>();
-        var root = canvas.transform;
+        var root = Make.UI("HomeCanvas").transform;
 
         var homeObj = Make.UI("Home", root);
         var home = homeObj.AddComponent<HomeController>();
@@ -49,11 +47,9 @@ public static class HomeScene
 
     static void BuildFront(HomeController home, Transform front)
     {
-        var eventButton = Make.Button("Event", front, home.GoEvent, "イベント");
-        eventButton.gameObject.AddComponent<ButtonStart>();
         home.homeButtons = new[]
         {
-            eventButton,
+            Make.Button("Event", front, home.GoEvent, "イベント"),
             Make.Button("Manual", front, () => home.MenuOpen((int)HomeMenu.とりせつ), "とりせつ"),
             Make.Button("Analyze", front, () => home.MenuOpen((int)HomeMenu.かいせき), "かいせき"),
             Make.Button("Recollection", front, () => home.MenuOpen((int)HomeMenu.リプレイ), "リプレイ"),
@@ -152,9 +148,7 @@ public static class HomeScene
         rec.recSnapScroll = Scroll("RecScroll", parent, 40, out rec.recParent);
 
         // 0: the first commit, below every scene; 1: a scene of the current timeline; 2: another timeline.
-        var origin = Make.Prefab("Origin", true);
-        origin.AddComponent<Image>();
-        rec.commitPrefabs = new[] { origin, Commit("Commit"), Commit("Branch") };
+        rec.commitPrefabs = new[] { Make.Prefab("Origin", true), Commit("Commit"), Commit("Branch") };
 
         var marker = Make.Prefab("currentMarker", true);
         marker.AddComponent<TextMeshProUGUI>().text = "＜";
@@ -241,7 +235,6 @@ public static class HomeScene
         // Each button's inspector call closes the window before the calls MessageWindow adds.
         UnityAction close = () => window.ActivateMessage(false);
         window.btns = new[] { Make.Button("Yes", buttons.transform, close, "はい"), Make.Button("No", buttons.transform, close, "いいえ") };
-        window.btns[0].gameObject.AddComponent<ButtonStart>();
         window.btnTexts = new[] { window.btns[0].GetComponentInChildren<TextMeshProUGUI>(true), window.btns[1].GetComponentInChildren<TextMeshProUGUI>(true) };
         window.contents = new[] { message, progress, buttons };
         return window;

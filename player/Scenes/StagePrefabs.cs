@@ -56,33 +56,16 @@ public static class StagePrefabs
     }
 
     /// <summary>SecureInfo.securePrefab: the boss's figure, which SecureActor triggers.</summary>
-    public static GameObject Secure()
-    {
-        if (secure == null)
-        {
-            secure = Make.Prefab("Secure");
-            secure.AddComponent<SpriteRenderer>();
-            secure.AddComponent<Animator>();
-        }
-        return secure;
-    }
+    public static GameObject Secure() => secure ??= Prefab<Animator>("Secure", ui: false);
 
-    public static GameObject Pop() => pop ??= TextPrefab("pop");
-    public static GameObject Focus() => focus ??= ImagePrefab("focus");
-    public static GameObject HPPanel() => hpPanel ??= ImagePrefab("hpPanel", animated: true);
-    public static GameObject LinkPanel() => linkPanel ??= ImagePrefab("linkPanel");
-    public static GameObject ItemIcon() => itemIcon ??= ImagePrefab("itemIcon");
+    public static GameObject Pop() => pop ??= Prefab<TextMeshProUGUI>("pop");
+    public static GameObject Focus() => focus ??= Make.Prefab("focus", ui: true);
+    public static GameObject HPPanel() => hpPanel ??= Prefab<Animator>("hpPanel");
+    public static GameObject LinkPanel() => linkPanel ??= Make.Prefab("linkPanel", ui: true);
+    public static GameObject ItemIcon() => itemIcon ??= Prefab<Image>("itemIcon");
 
-    /// <summary>StageController.TrailSwipe's sweep, activated once placed.</summary>
-    public static GameObject Trail()
-    {
-        if (trail == null)
-        {
-            trail = Make.Prefab("trail");
-            trail.SetActive(false);
-        }
-        return trail;
-    }
+    /// <summary>StageController.TrailSwipe's sweep.</summary>
+    public static GameObject Trail() => trail ??= Make.Prefab("trail");
 
     /// <summary>PauseController's window.</summary>
     public static GameObject PauseWindow()
@@ -90,7 +73,6 @@ public static class StagePrefabs
         if (pauseWindow == null)
         {
             pauseWindow = Make.Prefab("PauseWindow", ui: true);
-            pauseWindow.AddComponent<Image>();
             Make.Text("PauseText", pauseWindow.transform, "PAUSE");
         }
         return pauseWindow;
@@ -240,8 +222,7 @@ public static class StagePrefabs
         var asset = Make.Data<BlockAsset>(name);
         asset.blockColor = colour;
         asset.blockMark = Make.Sprite(name + "_mark");
-        asset.sImage = Enumerable.Range(0, images)
-            .Select(i => new BlockInfo { damageImage = Make.Sprites($"{name}_{i}_", damages) }).ToArray();
+        asset.sImage = GameData.Infos(name + "_", images, damages);
         return asset;
     }
 
@@ -281,18 +262,11 @@ public static class StagePrefabs
         return letter;
     }
 
-    static GameObject TextPrefab(string name)
+    /// <summary>A prefab with the one component the scripts look up on it.</summary>
+    static GameObject Prefab<T>(string name, bool ui = true) where T : Component
     {
-        var prefab = Make.Prefab(name, ui: true);
-        prefab.AddComponent<TextMeshProUGUI>();
-        return prefab;
-    }
-
-    static GameObject ImagePrefab(string name, bool animated = false)
-    {
-        var prefab = Make.Prefab(name, ui: true);
-        prefab.AddComponent<Image>().raycastTarget = false;
-        if (animated) prefab.AddComponent<Animator>();
+        var prefab = Make.Prefab(name, ui);
+        prefab.AddComponent<T>();
         return prefab;
     }
 }

@@ -7,8 +7,6 @@ using System.Linq;
 using RedBlueGames.Tools.TextTyper;
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.EventSystems;
-using UnityEngine.InputSystem;
 using UnityEngine.UI;
 
 public static class StageScene
@@ -21,27 +19,6 @@ public static class StageScene
 
     public static void Build()
     {
-        // ---- camera, input: the ones that live across scenes, when the Title has made them ----
-        var camera = Object.FindAnyObjectByType<Camera>();
-        if (camera == null)
-        {
-            var cameraObj = Make.Obj("Main Camera");
-            cameraObj.tag = "MainCamera";
-            camera = cameraObj.AddComponent<Camera>();
-            var cameraController = cameraObj.AddComponent<CameraController>();
-            cameraController.mCamera = camera;
-            cameraController.physics2D = cameraObj.AddComponent<Physics2DRaycaster>();
-            cameraObj.AddComponent<CameraSetting>();
-        }
-        if (Object.FindAnyObjectByType<PlayerInput>() == null)
-        {
-            var events = Make.Obj("EventSystem");
-            events.AddComponent<EventSystem>();
-            var actions = ScriptableObject.CreateInstance<InputActionAsset>();
-            actions.AddAction("Click");
-            events.AddComponent<PlayerInput>().actions = actions;
-        }
-
         var system = Make.Obj("StageSystem");
         var glitch = system.AddComponent<GlitchFx>();
         var gridParent = Make.Obj("GridParent").transform;
@@ -58,8 +35,8 @@ public static class StageScene
         var window = Make.Image("Window", ui);
         var alert = Make.Image("Alert", ui);
         var gridView = Make.UI("GridView", ui).transform;
-        var tapBack = Make.Image("TapBack", ui);
-        var tapBackAnim = tapBack.gameObject.AddComponent<Animator>();
+        var tapBack = Make.UI("TapBack", ui);
+        var tapBackAnim = tapBack.AddComponent<Animator>();
         var bootText = Make.Text("BootText", tapBack.transform);
         var hud = Make.UI("HUD", ui).transform;
         var texts = new[]
@@ -125,14 +102,12 @@ public static class StageScene
         var talk = talkObj.AddComponent<TalkController>();
         var talkSounds = talkObj.AddComponent<TalkSounds>();
         talkSounds.audioSource = talkObj.AddComponent<AudioSource>();
-        var talkWindow = Make.Image("TalkWindow", ui, active: false).gameObject;
+        var talkWindow = Make.UI("TalkWindow", ui, active: false);
         var ssTalk = talkWindow.AddComponent<SSTalk>();
         var face = Make.Image("Face", talkWindow.transform);
-        face.raycastTarget = false;
         ssTalk.faceImage = face;
         ssTalk.faceRect = (RectTransform)face.transform;
         ssTalk.Image = Make.Image("Icon", talkWindow.transform);
-        ssTalk.Image.raycastTarget = false;
         ssTalk.Name = Make.Text("Name", talkWindow.transform);
         var message = Make.Text("Message", talkWindow.transform);
         var typer = message.gameObject.AddComponent<TextTyper>();
@@ -141,7 +116,6 @@ public static class StageScene
         talk.TextTyper = typer;
         talk.TalkSounds = talkSounds;
         talk.SSTalk = ssTalk;
-        talk.eventUIs = new GameObject[0];
         talkSounds.TextTyper = typer;
         var serifLog = Make.UI("SerifLogWindow", ui, active: false);
         talk.serifLogObj = serifLog;
@@ -165,13 +139,11 @@ public static class StageScene
         Make.Button("CloseSettings", config.transform, () => tuner.WindowSet(false));
         Make.Button("DeleteData", config.transform, tuner.DeleteData);
         Make.Button("Settings", hud, () => tuner.WindowSet(true));
-        talkSounds.VolumeTuner = tuner;
 
         // ---- tutorial, confirm, result ----
         var tutorial = Make.UI("Tutorial", ui, active: false);
         var tutorialPlayer = tutorial.AddComponent<TutorialPlayer>();
-        var tutorialCover = Make.Image("TutorialCover", tutorial.transform);
-        tutorialCover.raycastTarget = false;
+        var tutorialCover = Make.UI("TutorialCover", tutorial.transform);
         var tutorialWindow = (RectTransform)Make.UI("TutorialWindow", tutorial.transform).transform;
         var skip = Make.Button("TutorialSkip", tutorial.transform, tutorialPlayer.TutorialSkip);
         skip.gameObject.AddComponent<RaycastOffCanceler>().image = skip.GetComponent<Image>();
@@ -186,17 +158,16 @@ public static class StageScene
         };
         tutorialPlayer.taps02 = new[]
         {
-            Step02(0), Step02(1), Step02(2), Step02(3, image: goHome.GetComponent<Image>()),
+            Step(0, talk: 3), Step(1, talk: 3), Step(2, talk: 3), Step(3, image: goHome.GetComponent<Image>(), talk: 3),
         };
 
-        var confirm = Make.Image("Confirm", ui, active: false).gameObject;
+        var confirm = Make.UI("Confirm", ui, active: false);
         Make.Button("Yes", confirm.transform, () => sub.Confirm(true));
         Make.Button("No", confirm.transform, () => sub.Confirm(false));
-        var result = Make.Image("Result", ui, active: false).gameObject;
+        var result = Make.UI("Result", ui, active: false);
         var scoreResult = Make.Text("ScoreResult", result.transform);
         var endResult = Make.Button("EndResult", result.transform, sub.EndResult).gameObject;
         var retry = Make.Button("Retry", result.transform, sub.Retry, active: false).gameObject;
-        var tips = Make.UI("Tips", ui, active: false);
 
         var popParent = (RectTransform)Make.UI("PopParent", ui).transform;
         var hpParent = Make.UI("HPParent", ui).transform;
@@ -213,7 +184,6 @@ public static class StageScene
         hub.StageColorChanger = colorChanger;
         hub.SecureActor = secureActor;
         hub.StageTalker = stageTalker;
-        hub.mainCamera = camera;
         hub.AudioSource = seSource;
         hub.canvas = canvas;
         hub.texts = texts;
@@ -236,8 +206,8 @@ public static class StageScene
         hub.letterParent = letterParent;
         hub.wideBtnImage = Make.Sprites("item_wide_", 4);
         hub.itemBtnImage = Make.Sprites("item_button_", 4);
-        hub.miniModeImage = Infos("mini_", 4, 3);
-        hub.miniModeOnImage = Infos("mini_on_", 4, 3);
+        hub.miniModeImage = GameData.Infos("mini_", 4, 3);
+        hub.miniModeOnImage = GameData.Infos("mini_on_", 4, 3);
         hub.itemIconImage = Make.Sprites("item_icon_", 8);
         hub.goAheadBtn = goAhead;
         hub.windowSprites = Make.Sprites("window_", 2);
@@ -248,14 +218,11 @@ public static class StageScene
         sub.UIHub = hub;
         sub.VolumeTuner = tuner;
         sub.TutorialPlayer = tutorialPlayer;
-        sub.consoleEx = consoleEx;
         sub.consoleLine = consoleLine;
-        sub.config = config;
         sub.confirm = confirm;
         sub.result = result;
-        sub.tips = tips;
         sub.tutorial = tutorial;
-        sub.tutorialCover = tutorialCover.gameObject;
+        sub.tutorialCover = tutorialCover;
         sub.retryBtn = new[] { endResult, retry };
         sub.scoreResult = scoreResult;
         sub.popParent = popParent;
@@ -293,7 +260,6 @@ public static class StageScene
         jammerHost.StageController = stageController;
         itemController.UIHub = hub;
         itemController.StageController = stageController;
-        itemController.ButtonMethod = buttonMethod;
         buttonMethod.UIHub = hub;
         secureActor.UIHub = hub;
         secureActor.SecurePlay = securePlay;
@@ -306,36 +272,22 @@ public static class StageScene
         stageTalker.messageText = message;
         stageTalker.face = face;
         stageTalker.UIHub = hub;
-        stageTalker.ButtonMethod = buttonMethod;
     }
 
-    /// <summary>Tutorial step i: its talk is stage 0's talk block 15 + i. order (as TalkController
-    /// reads it): 0 shows the highlight; else the step it leads to, at once with no button, or
-    /// when the button is tapped. image is what the step makes tappable.</summary>
-    static Taps Step(int i, int order = 0, Button button = null, Image image = null) => new Taps
+    /// <summary>Tutorial step i: its talk is the stage's talk block talk + i (stage 0's steps from
+    /// block 15, stage 2's event steps from block 3). order (as TalkController reads it): 0 shows
+    /// the highlight; else the step it leads to, at once with no button, or when the button is
+    /// tapped. image is what the step makes tappable.</summary>
+    static Taps Step(int i, int order = 0, Button button = null, Image image = null, int talk = 15) => new Taps
     {
         orderNum = order,
         wait = 0.2f,
-        serifNum = 15 + i,
+        serifNum = talk + i,
         windowPos = new Vector3(0, -i * 40, 0),
         windowSize = new Vector3(80, 40, 0),
         tapBtn = button,
         tapObj = button != null ? button.GetComponent<Image>() : image,
     };
-
-    /// <summary>Stage 2's event step i: its talk is stage 2's talk block 3 + i.</summary>
-    static Taps Step02(int i, Image image = null) => new Taps
-    {
-        orderNum = 0,
-        wait = 0.2f,
-        serifNum = 3 + i,
-        windowPos = new Vector3(0, -i * 40, 0),
-        windowSize = new Vector3(80, 40, 0),
-        tapObj = image,
-    };
-
-    static BlockInfo[] Infos(string name, int count, int damages) =>
-        Enumerable.Range(0, count).Select(i => new BlockInfo { damageImage = Make.Sprites($"{name}{i}_", damages) }).ToArray();
 
     /// <summary>A slider 0 to 10 (the steps of GameBase.volumeDB). Its two buttons stand in for a
     /// drag of one step, after which the slider calls its onValueChanged method.</summary>

@@ -2,7 +2,6 @@
 // the next stage), Chat (questions to Dee) and the credits. Each builder makes the objects, sets the
 // fields the scripts look up and wires the buttons; the engine wakes them once the scene is built.
 using RedBlueGames.Tools.TextTyper;
-using SnapScroll;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,36 +11,34 @@ public static class StoryScenes
     /// <summary>The MoveType member whose scene plays the credits.</summary>
     public const string CreditsScene = "EndCredit";
 
-    /// <summary>The talk window parts TalkController, SSTalk and TalkSounds share.</summary>
+    /// <summary>What the builders keep of a talk: its controller and the text it types into.</summary>
     class Talk
     {
         public TalkController Controller;
-        public SSTalk SSTalk;
         public TextMeshProUGUI Serif;
     }
 
-    /// <summary>TalkController with SSTalk and TalkSounds; the name plate, icon, face and typed text
+    /// <summary>TalkController with SSTalk and TalkSounds; the name, icon, face and typed text
     /// go under window.</summary>
     static Talk MakeTalk(Transform root, Transform window, Image face)
     {
         var go = Make.Obj("Talk", root);
         var talk = new Talk();
         talk.Controller = go.AddComponent<TalkController>();
-        talk.SSTalk = go.AddComponent<SSTalk>();
+        var ssTalk = go.AddComponent<SSTalk>();
         var sounds = go.AddComponent<TalkSounds>();
-        var plate = Make.UI("NamePlate", window);
-        talk.SSTalk.Name = Make.Text("Name", plate.transform);
-        talk.SSTalk.Image = Make.Image("Icon", plate.transform);
+        ssTalk.Name = Make.Text("Name", window);
+        ssTalk.Image = Make.Image("Icon", window);
         talk.Serif = Make.Text("Serif", window);
         var typer = talk.Serif.gameObject.AddComponent<TextTyper>();
-        talk.SSTalk.TextTyper = typer;
-        talk.SSTalk.faceImage = face;
-        talk.SSTalk.faceRect = face.GetComponent<RectTransform>();
+        ssTalk.TextTyper = typer;
+        ssTalk.faceImage = face;
+        ssTalk.faceRect = face.GetComponent<RectTransform>();
         sounds.TextTyper = typer;
         sounds.audioSource = go.AddComponent<AudioSource>();
         talk.Controller.TextTyper = typer;
         talk.Controller.TalkSounds = sounds;
-        talk.Controller.SSTalk = talk.SSTalk;
+        talk.Controller.SSTalk = ssTalk;
         return talk;
     }
 
@@ -49,7 +46,6 @@ public static class StoryScenes
     {
         // TipsSetter and CloseButton play their sounds on the root's AudioSource.
         var root = Make.UI("Call");
-        root.AddComponent<Canvas>();
         root.AddComponent<AudioSource>();
         var starter = root.AddComponent<EventStarter>();
         var router = root.AddComponent<EventActionRouter>();
@@ -65,11 +61,10 @@ public static class StoryScenes
 
         // The character (its face sprite and RefFacer's Animator) is the event UI, shown unless the
         // scene is a monologue.
-        var chara = Make.Image("Chara", talkCanvas.transform, null, false);
+        var chara = Make.Image("Chara", talkCanvas.transform, false);
         chara.gameObject.AddComponent<Animator>();
         chara.gameObject.AddComponent<RefFacer>();
-        var window = Make.UI("TalkWindow", talkCanvas.transform);
-        var talk = MakeTalk(root.transform, window.transform, chara);
+        var talk = MakeTalk(root.transform, talkCanvas.transform, chara);
         router.TalkController = talk.Controller;
         talk.Controller.eventUIs = new[] { chara.gameObject };
 
@@ -117,7 +112,6 @@ public static class StoryScenes
     public static void BuildCatch()
     {
         var root = Make.UI("Catch");
-        root.AddComponent<Canvas>();
         var setter = root.AddComponent<EyeCatchSetter>();
         // The whole card takes the tap that leads on.
         var card = Make.Button("CatchCard", root.transform, setter.GoToNext);
@@ -130,7 +124,6 @@ public static class StoryScenes
     public static void BuildChat()
     {
         var root = Make.UI("Chat");
-        root.AddComponent<Canvas>();
         var qa = root.AddComponent<QAScripter>();
 
         qa.serifWindow = Make.UI("SerifWindow", root.transform, false);
@@ -154,18 +147,14 @@ public static class StoryScenes
     public static void BuildCredits()
     {
         var root = Make.UI(CreditsScene);
-        root.AddComponent<Canvas>();
         // The credit track plays on this source; Music counts its bars and beats from it.
         var source = root.AddComponent<AudioSource>();
-        source.clip = Make.Clip("EndCredit");
-        var music = root.AddComponent<Music>();
-        music.Source = source;
-        music.Tempo = 120f;
+        root.AddComponent<Music>();
         var credit = root.AddComponent<EndCredit>();
         credit.AudioSource = source;
         credit.creditFile = Make.Asset("credits.txt");
         // Logo and lines start clear; EndCredit fades them in on the beats.
-        credit.titleLogo = Make.Image("TitleLogo", root.transform, Make.Sprite("TitleLogo"));
+        credit.titleLogo = Make.Image("TitleLogo", root.transform);
         credit.titleLogo.color = new Color(1f, 1f, 1f, 0f);
         credit.creditText = Make.Text("CreditText", root.transform);
         credit.creditText.color = new Color(1f, 1f, 1f, 0f);
