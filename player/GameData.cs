@@ -136,7 +136,7 @@ public static class GameData
     {
         var prefab = Make.Prefab("FadeCanvas", ui: true);
         prefab.AddComponent<Canvas>();
-        Make.Image("FadeImage", prefab.transform);
+        Make.Cover("FadeImage", prefab.transform);
         return prefab;
     }
 

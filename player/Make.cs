@@ -45,6 +45,17 @@ public static class Make
     public static Image Image(string name, Transform parent, bool active = true) =>
         UI(name, parent, active).AddComponent<Image>();
 
+    /// <summary>An Image stretched over the screen (anchors from corner to corner): while it takes
+    /// raycasts, it takes every tap behind it.</summary>
+    public static Image Cover(string name, Transform parent, bool active = true)
+    {
+        var image = Image(name, parent, active);
+        var rect = (RectTransform)image.transform;
+        rect.anchorMin = Vector2.zero;
+        rect.anchorMax = Vector2.one;
+        return image;
+    }
+
     /// <summary>A button (an Image and a Button) whose onClick calls the given method, with an optional label.</summary>
     public static Button Button(string name, Transform parent, UnityAction onClick, string label = null, bool active = true)
     {

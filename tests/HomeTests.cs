@@ -162,7 +162,7 @@ public class HomeTests
         var look = OpenHome();
         Assert.Contains("text Message: Deete+をインストールしています…", look);
         Assert.DoesNotContain("tap Yes", look);
-        Assert.Equal("Manual does not take taps now\n", Player.Run("tap Manual"));
+        Assert.Equal("nothing to tap at Manual\n", Player.Run("tap Manual"));
         var window = Object.FindFirstObjectByType<MessageWindow>();
         Assert.InRange(window.progressFill.fillAmount, 0.01f, 0.99f);
 

@@ -345,6 +345,10 @@ public class StageTests
         Assert.Contains("text ScoreResult: ゲームオーバー！", look);
         Assert.Contains("tap Retry", look);
         Assert.DoesNotContain("tap EndResult", look);
+        // The result covers the grid: a tap on a block behind it spends no turn.
+        int turns = Flag.turnCount;
+        Tap("1 -8");
+        Assert.Equal(turns, Flag.turnCount);
         var old = Hub;
         Tap("Retry");
         Assert.True(ClickUntil(() => old == null));

@@ -23,7 +23,6 @@ public static class HomeScene
         home.homeTitle = Make.Text("HomeTitle", root, "", false);
         home.homeDetail = Make.Text("HomeDetail", root);
         home.scoreText = Make.Text("Score", root);
-        Make.Button("Back", root, home.ReturnButton, "もどる");
 
         // Menu bases in HomeMenu order: front, manual, analysis, recollection, stage select, tips.
         // All are active when the scene starts (RecollectionHome finds each commit's button among
@@ -43,6 +42,8 @@ public static class HomeScene
         BuildStageSelect(home, stages.transform);
         home.TipsHome = BuildTips(home, tips);
         home.MessageWindow = BuildMessageWindow(home, root);
+        // Back is in front of the message window: ReturnButton closes an open message first.
+        Make.Button("Back", root, home.ReturnButton, "もどる");
     }
 
     static void BuildFront(HomeController home, Transform front)
@@ -223,7 +224,7 @@ public static class HomeScene
     {
         var window = Make.UI("MessageWindow", parent).AddComponent<MessageWindow>();
         window.HomeController = home;
-        var panel = Make.UI("MessagePanel", window.transform, false);
+        var panel = Make.Cover("MessagePanel", window.transform, false).gameObject;
         window.messagePanel = panel;
 
         // 0: the message, 1: the progress bar, 2: the two buttons.

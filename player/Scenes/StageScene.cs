@@ -161,10 +161,10 @@ public static class StageScene
             Step(0, talk: 3), Step(1, talk: 3), Step(2, talk: 3), Step(3, image: goHome.GetComponent<Image>(), talk: 3),
         };
 
-        var confirm = Make.UI("Confirm", ui, active: false);
+        var confirm = Make.Cover("Confirm", ui, active: false).gameObject;
         Make.Button("Yes", confirm.transform, () => sub.Confirm(true));
         Make.Button("No", confirm.transform, () => sub.Confirm(false));
-        var result = Make.UI("Result", ui, active: false);
+        var result = Make.Cover("Result", ui, active: false).gameObject;
         var scoreResult = Make.Text("ScoreResult", result.transform);
         var endResult = Make.Button("EndResult", result.transform, sub.EndResult).gameObject;
         var retry = Make.Button("Retry", result.transform, sub.Retry, active: false).gameObject;

@@ -149,6 +149,7 @@ public static class StoryScenes
         var root = Make.UI(CreditsScene);
         // The credit track plays on this source; Music counts its bars and beats from it.
         var source = root.AddComponent<AudioSource>();
+        source.clip = Make.Clip("bgm_credit");
         root.AddComponent<Music>();
         var credit = root.AddComponent<EndCredit>();
         credit.AudioSource = source;

@@ -23,8 +23,10 @@ namespace UnityEngine
             get { return isPlaying ? Time.time - startedAt : 0f; }
         }
 
+        // With no clip there is nothing to play.
         public void Play()
         {
+            if (clip == null) return;
             isPlaying = true;
             startedAt = Time.time;
         }

@@ -99,11 +99,13 @@ namespace UnityEngine
         }
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 
         internal override void CopyValuesFrom(Transform src)
         {
             base.CopyValuesFrom(src);
-            if (src is RectTransform r) { sizeDelta = r.sizeDelta; pivot = r.pivot; }
+            if (src is RectTransform r) { sizeDelta = r.sizeDelta; pivot = r.pivot; anchorMin = r.anchorMin; anchorMax = r.anchorMax; }
         }
     }
 
