@@ -211,7 +211,6 @@ public enum MoveType
     Call,
     TestEnd,
     Catch,
-    Title,
     Chat,
     EndCredit,
 }

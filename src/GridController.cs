@@ -197,7 +197,7 @@ public class GridController : MonoBehaviour
             for (int j = 0; j < blockNums.Length; j++)
             {
                 // A digit places an item block (the iBlock of that number) and a lower-case letter
-                // a letter block showing that letter (stage 10's codes): nothing else placed them.
+                // a letter block showing that letter (stage 10's codes).
                 char mark = blockNums[j].Trim()[0];
                 blockClone[i].cloneLine[j] = Instantiate(char.IsDigit(mark) ? item : block,blockParent.transform);
                 var blockSetting = blockClone[i].cloneLine[j].GetComponent<BlockSetting>();

@@ -11,8 +11,8 @@ public class TutorialBlock : MonoBehaviour
     public BlockSetting BlockSetting;
 
     /// <summary>
-    /// Wired to the block's BlockSetting.TapBlock on blocks 4 to 6 (nothing else used
-    /// TutorialPlayer): a tap that dug the block its step opened moves the tutorial on a step.
+    /// Wired to the block's BlockSetting.TapBlock on blocks 4 to 6: a tap that dug the block its
+    /// step opened moves the tutorial on a step.
     /// </summary>
     public void NextStep()
     {

@@ -116,8 +116,7 @@ public class TutorialPlayer : MonoBehaviour
         }
         foreach (var block in tutorialBlock)
         {
-            // Step 7 also opens block 8, whose crack ends the tutorial (BlockSetting.DuggerCrack):
-            // nothing else made it touchable.
+            // Step 7 also opens block 8, whose crack ends the tutorial (BlockSetting.DuggerCrack).
             if (block.blockNum == i || i == 7 && block.blockNum == 8)
             {
                 block.BlockSetting.BlockCommon.touchable = true;

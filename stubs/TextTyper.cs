@@ -12,13 +12,12 @@ namespace RedBlueGames.Tools.TextTyper
     {
         public class CharacterPrintedEvent : UnityEvent<string> { }
 
-        private const float DefaultPrintDelay = 0.02f;
+        private const float PrintDelay = 0.02f;
 
         public CharacterPrintedEvent CharacterPrinted = new CharacterPrintedEvent();
 
         private string fullText = "";
         private int printed;
-        private float printDelay;
         private float sinceLastPrint;
         private bool isTyping;
 
@@ -27,11 +26,10 @@ namespace RedBlueGames.Tools.TextTyper
             get { return isTyping; }
         }
 
-        public void TypeText(string text, float printDelay = -1)
+        public void TypeText(string text)
         {
             fullText = text ?? "";
             printed = 0;
-            this.printDelay = printDelay > 0 ? printDelay : DefaultPrintDelay;
             sinceLastPrint = 0f;
             isTyping = true;
             ShowPrinted();
@@ -51,9 +49,9 @@ namespace RedBlueGames.Tools.TextTyper
             if (!isTyping)
                 return;
             sinceLastPrint += Time.deltaTime;
-            while (isTyping && sinceLastPrint >= printDelay)
+            while (isTyping && sinceLastPrint >= PrintDelay)
             {
-                sinceLastPrint -= printDelay;
+                sinceLastPrint -= PrintDelay;
                 PrintNextCharacter();
             }
         }

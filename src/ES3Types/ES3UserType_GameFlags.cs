@@ -65,14 +65,4 @@ namespace ES3Types
             return gameFlags;
         }
     }
-
-    public class ES3UserType_GameFlagsArray : ES3ArrayType
-    {
-        public static ES3Type Instance;
-
-        public ES3UserType_GameFlagsArray() : base(typeof(global::GameFlags[]), ES3UserType_GameFlags.Instance)
-        {
-            Instance = this;
-        }
-    }
 }

@@ -39,7 +39,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random s_rng = new System.Random();
-        public static void InitState(int seed) => s_rng = new System.Random(seed);
         /// <summary>An int in [min, max), or min when max is not above it.</summary>
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : s_rng.Next(minInclusive, maxExclusive);
         /// <summary>A float in [min, max].</summary>
