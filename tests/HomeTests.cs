@@ -22,15 +22,6 @@ public class HomeTests
         foreach (var e in Story.TakeWhile(e => e <= last)) GameController.AddScene(e);
     }
 
-    /// <summary>Goes from the title to Home and looks.</summary>
-    static string OpenHome()
-    {
-        Player.Run("wait 1");
-        Player.Run("tap Start");
-        Player.Run("wait 1");
-        return Player.Run("look");
-    }
-
     static string Scene() => SceneManager.GetActiveScene().name;
 
     // ---------------- the jobs ----------------
@@ -40,7 +31,7 @@ public class HomeTests
     {
         Known(EventName.対話_おしゃべりの符丁);
         GameController.WaitEventList(EventName.対話_あるいは示唆);
-        var look = OpenHome();
+        var look = Sandbox.TapStart();
         Assert.Contains("scene: Home", look);
         Assert.Equal("bgm_ホームメニュー", MusicSetting.AudioSource.clip.name);
         Assert.Contains("text HomeTitle: フロント", look);
@@ -58,7 +49,7 @@ public class HomeTests
     public void EachMenuOpensWithItsTitleAndBackStepsOneLayerAtATime() => Sandbox.Run(() =>
     {
         Known(EventName.対話_信頼の待ち);
-        OpenHome();
+        Sandbox.TapStart();
         foreach (var (button, title, line) in new[]
         {
             ("Manual", "とりせつ", "できることなどの説明書です"), ("Analyze", "かいせき", "スコア消費で進行のヒントを得ます"),
@@ -103,7 +94,7 @@ public class HomeTests
         GameFlags.curFlag().gottenFlag.Add(GameBase.IroiroEvent.Flags[1]);
         GameFlags.sideFlags.topTurn[3] = 12;
         GameFlags.sideFlags.topScore[3] = 3400;
-        Assert.Contains("text StageBadge: !", OpenHome());
+        Assert.Contains("text StageBadge: !", Sandbox.TapStart());
 
         Player.Run("tap Stages");
         var look = Player.Run("look");
@@ -135,7 +126,7 @@ public class HomeTests
         GameFlags.curFlag().frontStage = 2;
         GameFlags.curFlag().stageFlags[3] = true;
         GameFlags.curFlag().gottenFlag.Add(GameBase.IroiroEvent.Flags[1]);
-        OpenHome();
+        Sandbox.TapStart();
         Player.Run("tap Stages");
         Player.Run("tap Stage3");
         Player.Run("wait 1");
@@ -147,7 +138,7 @@ public class HomeTests
     public void EventButtonQueuesTheChatTalkWhenNothingWaits() => Sandbox.Run(() =>
     {
         Known(EventName.対話_信頼の待ち);
-        Assert.DoesNotContain("EventBadge", OpenHome());
+        Assert.DoesNotContain("EventBadge", Sandbox.TapStart());
         Player.Run("tap Event");
         Player.Run("wait 1");
         Assert.Equal("Call", Scene());
@@ -159,7 +150,7 @@ public class HomeTests
     {
         Known(EventName.対話_あるいは示唆);
         GameController.WaitEventList(EventName.突入_オンプ);
-        var look = OpenHome();
+        var look = Sandbox.TapStart();
         Assert.Contains("text Message: Deete+をインストールしています…", look);
         Assert.DoesNotContain("tap Yes", look);
         Assert.Equal("nothing to tap at Manual\n", Player.Run("tap Manual"));
@@ -189,7 +180,7 @@ public class HomeTests
     {
         Known(EventName.対話_信頼の待ち);
         GameFlags.curFlag().score = 1000;
-        OpenHome();
+        Sandbox.TapStart();
         Player.Run("tap Analyze");
         var look = Player.Run("look");
         Assert.Contains("text AnalyzeRowName: ログ01 - 100pt", look);
@@ -231,7 +222,7 @@ public class HomeTests
     public void RecollectionListsCommitsNewestFirstShowsDetailAndRewindForks() => Sandbox.Run(() =>
     {
         Known(EventName.ExecuteCtl);
-        OpenHome();
+        Sandbox.TapStart();
         Player.Run("tap Recollection");
         var look = Player.Run("look");
         var commits = look.Split('\n').Where(l => l.StartsWith("text CommitLabel: ")).Select(l => l.Substring(18)).ToArray();
@@ -263,7 +254,7 @@ public class HomeTests
     public void RecollectionReplaysAndReturnsToTheList() => Sandbox.Run(() =>
     {
         Known(EventName.ExecuteCtl);
-        OpenHome();
+        Sandbox.TapStart();
         Player.Run("tap Recollection");
         Player.Run("tap RecDown");
         Player.Run("tap RecDown");
@@ -286,7 +277,7 @@ public class HomeTests
         var other = new GameLogLine();
         other.timeLine = GameFlags.flags[0].timeLine.Where(kv => kv.Key <= EventName.choice_Alt).ToDictionary(kv => kv.Key, kv => kv.Value);
         GameFlags.flags.Add(1, other);
-        OpenHome();
+        Sandbox.TapStart();
         Player.Run("tap Recollection");
         Player.Run("tap Branch(Clone)");
         Assert.Contains("text RecDetail: 接点1：choice/Alt", Player.Run("look"));
@@ -313,7 +304,7 @@ public class HomeTests
     {
         Known(EventName.独白_誰かの決意);
         GameFlags.curFlag().gottenTips.AddRange(GameBase.IroiroEvent.Tips);
-        OpenHome();
+        Sandbox.TapStart();
         Player.Run("tap Tips");
         var look = Player.Run("look");
         Assert.Contains("text TipsRowName: アンカー", look);
@@ -337,7 +328,7 @@ public class HomeTests
     public void ManualPagesOpenMoveWithWrapAndCloseBackToTheFront() => Sandbox.Run(() =>
     {
         Known(EventName.独白_誰かの決意);
-        OpenHome();
+        Sandbox.TapStart();
         Player.Run("tap Manual");
         Player.Run("tap Page2");
         var look = Player.Run("look");
@@ -361,7 +352,7 @@ public class HomeTests
     public void ChatButtonLoadsChat() => Sandbox.Run(() =>
     {
         Known(EventName.対話_おしゃべりの符丁);
-        OpenHome();
+        Sandbox.TapStart();
         Player.Run("tap Chat");
         Player.Run("wait 1");
         Assert.Equal("Chat", Scene());
@@ -376,7 +367,7 @@ public class HomeTests
         GameFlags.curFlag().frontStage = 1;
         GameFlags.curFlag().stageFlags[3] = true;
         GameController.WaitEventList(EventName.対話_ハッキング);
-        OpenHome();
+        Sandbox.TapStart();
         Player.Run("tap Stages");
         // Only stage 1 is open: stage 2 is next but an event waits.
         Assert.Contains("text StageName: アンカー01:いりぐち", Player.Run("look"));
@@ -409,7 +400,7 @@ public class HomeTests
         GameFlags.curFlag().frontStage = 9;
         for (int i = 0; i < 11; i++) GameFlags.curFlag().stageFlags[i] = true;
         GameFlags.curFlag().gottenFlag.AddRange(GameBase.IroiroEvent.Flags);
-        OpenHome();
+        Sandbox.TapStart();
         Player.Run("tap Stages");
         var look = Player.Run("look");
         Assert.Contains("tap Stage10", look);
@@ -429,7 +420,7 @@ public class HomeTests
     {
         Known(EventName.対話_ハッキング);
         GameFlags.curFlag().score = 450;
-        OpenHome();
+        Sandbox.TapStart();
         Player.Run("tap Analyze");
         Player.Run("tap AnalyzeRow(Clone)");
         Player.Run("tap Spend");
@@ -459,7 +450,7 @@ public class HomeTests
     public void RewindIsRefusedAtTheFrontLineAndOutsideTheExecuteScenes() => Sandbox.Run(() =>
     {
         Known(EventName.ExecuteCtl);
-        OpenHome();
+        Sandbox.TapStart();
         Player.Run("tap Recollection");
         Player.Run("tap Rewind");
         Assert.Contains("text RecDetail: 現在地です", Player.Run("look"));

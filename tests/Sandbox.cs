@@ -45,6 +45,16 @@ public static class Sandbox
         }
     }
 
+    /// <summary>From the title: waits out the opening fade, taps Start, waits `wait` seconds for the
+    /// next scene and looks.</summary>
+    public static string TapStart(int wait = 1)
+    {
+        Player.Run("wait 1");
+        Player.Run("tap Start");
+        Player.Run($"wait {wait}");
+        return Player.Run("look");
+    }
+
     /// <summary>A new empty folder for the save file.</summary>
     public static string SaveFolder()
     {

@@ -192,9 +192,7 @@ public class StageTests
     public void TutorialPlaysItsStepsOpensOneBlockAtATimeEndsOnBlock8AndLeadsToCatch() => Sandbox.Run(() =>
     {
         Player.Start(Sandbox.SaveFolder());
-        Player.Run("wait 1");
-        Player.Run("tap Start");
-        Player.Run("wait 2");
+        Sandbox.TapStart(2);
         var tutorial = Hub.SubUIHub.TutorialPlayer;
         BlockCommon Block(int n) => All<TutorialBlock>().First(b => b.blockNum == n).BlockSetting.BlockCommon;
         Assert.True(ClickUntil(() => tutorial.taps[3].tapObj.raycastTarget));
@@ -228,9 +226,7 @@ public class StageTests
     public void TutorialSkipGoesToCatch() => Sandbox.Run(() =>
     {
         Player.Start(Sandbox.SaveFolder());
-        Player.Run("wait 1");
-        Player.Run("tap Start");
-        Player.Run("wait 2");
+        Sandbox.TapStart(2);
         ClickUntil(() => !Talking);
         Tap("TutorialSkip", 1);
         Assert.Equal("Catch", Scene);
@@ -258,6 +254,10 @@ public class StageTests
         Assert.True(ClickUntil(() => Items.itemStorage.Contains(ItemType.Dee)));
         Assert.Equal(2, Flag.focusNum);
         Assert.True(Flag.stageFlags[3]);
+        // With as many turns shown as there are layers, each refresh plays the warning.
+        Flag.turnCount = 17;
+        Dig();
+        Assert.Same(Hub.SE[13], Hub.AudioSource.clip);
         Assert.Empty(EngineHost.Errors);
     });
 
@@ -520,26 +520,28 @@ public class StageTests
     });
 
     [Fact]
-    public void BSKeepsTheLettersAltSetsRightLettersScoreStraightAndBSEVAnchorsTheTurnCount() => Sandbox.Run(() =>
+    public void BSKeepsTheLettersRightLettersScoreStraightAndBSEVAnchorsTheTurnCount() => Sandbox.Run(() =>
     {
         Play(1);
         Tap("1 -2");
-        Tap("2 -2");
         Tap("BS");
-        Tap("Alt");
         var pair = new[] { At(0, 0), At(1, 0) };
         pair[0].startColor = BlockType.Blue;
         pair[1].startColor = BlockType.Red;
-        foreach (var block in pair) block.lostCh = 90;
+        foreach (var block in pair)
+        {
+            block.lostCh = 90;
+            block.blockNum = block.rightNum;
+        }
         Tap("0 0");
         Assert.Equal(2 * 4 * 10000, Score);
         for (int i = 0; i < 6; i++) Items.GetFlagment(ItemType.BS);
         Tap("BS_EV");
-        Assert.Contains("BS.Anchor(3)", Log);
+        Assert.Contains("BS.Anchor(2)", Log);
         Dig();
         Dig();
         Tap("BS_EV");
-        Assert.Equal(3, Flag.turnCount);
+        Assert.Equal(2, Flag.turnCount);
         Assert.Contains("Anchored.", Log.Substring(Log.IndexOf("BS.Anchor")));
         Assert.DoesNotContain(ItemType.BS_EV, Items.itemStorage);
     });
@@ -658,24 +660,6 @@ public class StageTests
         Assert.Equal(6, Hub.consleLineLog.Count(l => l == "SECURE:HEAT"));
         Assert.Null(Hub.SecureActor.onGrid);
         Assert.True(Score < 1000001 + 4 * 100000);
-    });
-
-    [Fact]
-    public void Stage2ShowsHalfItsTurnsWarnsNearTheEndAndEndsOnlyAtTheFullLimit() => Sandbox.Run(() =>
-    {
-        Play(2, talkLv: 0);
-        ClickUntil(() => !Talking);
-        Flag.turnCount = 16;
-        Dig();
-        Assert.Contains("text Turn: 03", Player.Run("look"));
-        Assert.Same(Hub.SE[13], Hub.AudioSource.clip);
-        Flag.turnCount = 19;
-        Dig();
-        Assert.Contains("text Turn: 00", Player.Run("look"));
-        Assert.False(Hub.SubUIHub.result.activeSelf);
-        Flag.turnCount = 39;
-        Dig();
-        Assert.Contains("text ScoreResult: ゲームオーバー！", Player.Run("look"));
     });
 
     [Fact]

@@ -27,21 +27,11 @@ public class TitleTests
     });
 
     [Fact]
-    public void TitleStartGoesToStageOnANewSaveThenHomeOnceTheMonologueIsKnown() => Sandbox.Run(() =>
+    public void TitleStartGoesToStageOnANewSave() => Sandbox.Run(() =>
     {
         Player.Start(Sandbox.SaveFolder());
-        Player.Run("wait 1");
-        Player.Run("tap Start");
-        Player.Run("wait 1");
-        Assert.Equal("Stage", Scene());
+        Assert.Contains("scene: Stage", Sandbox.TapStart());
         Assert.Equal(0, GameFlags.curFlag().stageNum);
-
-        GameController.AddScene(EventName.独白_誰かの決意);
-        FadeManager.FadeName("Title");
-        Player.Run("wait 1");
-        Player.Run("tap Start");
-        Player.Run("wait 1");
-        Assert.Equal("Home", Scene());
     });
 
     [Fact]
@@ -89,10 +79,7 @@ public class TitleTests
             Player.Start((string)AppContext.GetData("TitleTests.save"));
             Assert.Contains("text SystemText: LOADING", Player.Run("look"));
             Assert.True(GameController.isSceneKnown(EventName.独白_誰かの決意));
-            Player.Run("wait 1");
-            Player.Run("tap Start");
-            Player.Run("wait 1");
-            Assert.Equal("Home", Scene());
+            Assert.Contains("scene: Home", Sandbox.TapStart());
         });
     }
 

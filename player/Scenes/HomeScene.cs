@@ -110,14 +110,13 @@ public static class HomeScene
             Make.Button($"Sort{type}", list.transform, () => analyze.SortFlagment((int)type), type.ToString());
         }
 
-        var row = Make.Prefab("AnalyzeRow", true);
-        row.AddComponent<Image>();
-        var rowScript = row.AddComponent<AnalyzeObj>();
-        rowScript.btn = row.AddComponent<Button>();
+        var row = Row("AnalyzeRow", "AnalyzeRowName");
+        var rowScript = row.gameObject.AddComponent<AnalyzeObj>();
+        rowScript.btn = row;
+        rowScript.nameText = row.GetComponentInChildren<TextMeshProUGUI>(true);
         rowScript.icon = Make.Image("AnalyzeRowIcon", row.transform);
-        rowScript.nameText = Make.Text("AnalyzeRowName", row.transform);
         rowScript.gottenColor = new Color(0.5f, 0.5f, 0.5f);
-        analyze.listObj = row;
+        analyze.listObj = row.gameObject;
 
         // 1: a fragment's detail, where it is analysed.
         var detail = Make.UI("AnalyzeDetail", parent, false);
@@ -149,7 +148,7 @@ public static class HomeScene
         rec.recSnapScroll = Scroll("RecScroll", parent, 40, out rec.recParent);
 
         // 0: the first commit, below every scene; 1: a scene of the current timeline; 2: another timeline.
-        rec.commitPrefabs = new[] { Make.Prefab("Origin", true), Commit("Commit"), Commit("Branch") };
+        rec.commitPrefabs = new[] { Make.Prefab("Origin", true), Row("Commit", "CommitLabel").gameObject, Row("Branch", "BranchLabel").gameObject };
 
         var marker = Make.Prefab("currentMarker", true);
         marker.AddComponent<TextMeshProUGUI>().text = "＜";
@@ -163,13 +162,13 @@ public static class HomeScene
         return rec;
     }
 
-    static GameObject Commit(string name)
+    /// <summary>A row prefab of a list: an Image and a Button, with a text child named label.</summary>
+    static Button Row(string name, string label)
     {
-        var commit = Make.Prefab(name, true);
-        commit.AddComponent<Image>();
-        commit.AddComponent<Button>();
-        Make.Text(name + "Label", commit.transform);
-        return commit;
+        var row = Make.Prefab(name, true);
+        row.AddComponent<Image>();
+        Make.Text(label, row.transform);
+        return row.AddComponent<Button>();
     }
 
     static void BuildStageSelect(HomeController home, Transform parent)
@@ -206,12 +205,11 @@ public static class HomeScene
     {
         var list = Make.UI("TipsList", parent);
         tips.tipsScroll = Scroll("TipsScroll", list.transform, 40, out tips.listParent);
-        var row = Make.Prefab("TipsRow", true);
-        row.AddComponent<Image>();
-        var rowScript = row.AddComponent<TipsObj>();
-        rowScript.btn = row.AddComponent<Button>();
-        rowScript.nameText = Make.Text("TipsRowName", row.transform);
-        tips.listObj = row;
+        var row = Row("TipsRow", "TipsRowName");
+        var rowScript = row.gameObject.AddComponent<TipsObj>();
+        rowScript.btn = row;
+        rowScript.nameText = row.GetComponentInChildren<TextMeshProUGUI>(true);
+        tips.listObj = row.gameObject;
 
         var detail = Make.UI("TipsDetail", parent, false);
         tips.tipsImage = Make.Image("TipsImage", detail.transform);

@@ -90,8 +90,8 @@ public static class StagePrefabs
         grid.subParticleObj = Make.Obj("SubParticle", grid.ParticleObj.transform);
         grid.subParticleObj.AddComponent<ParticleSystem>();
         grid.posOrder = Make.Asset(layout);
-        grid.block = Block();
-        grid.item = ItemBlock();
+        grid.block = Block(item: false);
+        grid.item = Block(item: true);
         grid.pop = Pop();
         grid.blockClone = Enumerable.Range(0, 14).Select(i => new BlockClone { cloneLine = new GameObject[0] }).ToArray();
         MakeAssets();
@@ -154,24 +154,16 @@ public static class StagePrefabs
 
     // ---------------- blocks ----------------
 
-    static GameObject Block()
+    /// <summary>The block prefab, or the item block's.</summary>
+    static GameObject Block(bool item)
     {
-        if (block == null)
+        ref GameObject prefab = ref item ? ref itemBlock : ref block;
+        if (prefab == null)
         {
-            block = Make.Prefab("Block");
-            NewBlock(block, item: false);
+            prefab = Make.Prefab(item ? "ItemBlock" : "Block");
+            NewBlock(prefab, item);
         }
-        return block;
-    }
-
-    static GameObject ItemBlock()
-    {
-        if (itemBlock == null)
-        {
-            itemBlock = Make.Prefab("ItemBlock");
-            NewBlock(itemBlock, item: true);
-        }
-        return itemBlock;
+        return prefab;
     }
 
     /// <summary>A block's parts on go: sprite, BlockSetting, BlockCommon, the animator it shows while
