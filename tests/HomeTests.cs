@@ -166,6 +166,7 @@ public class HomeTests
         look = Player.Run("look");
         Assert.DoesNotContain("text Message", look);
         Assert.Contains("text HomeTitle: フロント", look);
+        Assert.Equal("Manual does not take taps now\n", Player.Run("tap Manual"));
 
         FadeManager.FadeName("Home");
         Player.Run("wait 3");
