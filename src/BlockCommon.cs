@@ -57,7 +57,8 @@ public class BlockCommon : MonoBehaviour
         // Destroy.
         if (this !=  null && GridController.isActivated)
         {
-            // Only one pop-up is kept per block; the old one and its timer are removed first.
+            // Only one pop-up is kept per block; the old one is removed first, and each timer
+            // removes only the pop-up it was made for.
             if (popOut != null)
             {
                 GameController.TweenKiller(popID);
@@ -76,9 +77,10 @@ public class BlockCommon : MonoBehaviour
                     
             pop.DOPunchScale(Vector3.one, 0.2f, 3, 0.4f).SetId(ID);
             
+            var popped = popOut;
             DOVirtual.DelayedCall(1f, () =>
             {
-                GridController.StageController.DestroyDelay(popOut);
+                GridController.StageController.DestroyDelay(popped);
             }).SetId(popID).SetId(layerPop);
         }
     }

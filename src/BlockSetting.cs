@@ -422,7 +422,7 @@ public class BlockSetting : MonoBehaviour, IPointerClickHandler
             {
                 BlockCommon.PopMessage(blockNum.ToString("g")); //文字をポップアップ
                 StageController.UIHub.ConsoleLogger.OutputLog(blockNum.ToString("g"));
-                sets.First(x => x.codeNum == blockNum).codeCleared = true;
+                sets.First(x => x.codeNum == blockNum && !x.codeCleared).codeCleared = true;
                 if (StageController.UIHub.StageCreater.ClearLayerCode(i))
                 {
                     StageController.UIHub.ConsoleLogger.OutputLog(StageController.UIHub.StageCreater.codeText[i]);

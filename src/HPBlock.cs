@@ -19,7 +19,8 @@ public class HPBlock : MonoBehaviour
 
     public void HPCrack()
     {
-        // hpPanel becomes null after Destroy, so a second crack (e.g. from OnDestroy) costs no HP.
+        // hpPanel is set to null once its Destroy is queued, so a second crack (e.g. from OnDestroy)
+        // costs no HP.
         if (hpPanel != null)
         {
             SecureActor.currentHP -= 1;
@@ -28,6 +29,7 @@ public class HPBlock : MonoBehaviour
             SecureActor.onBlocks.Remove(this.GetComponent<BlockSetting>());
             // The half-second delay lets the break animation play first.
             Destroy(hpPanel, 0.5f);
+            hpPanel = null;
 
             // Reaching exactly zero removes the secure with its code name and a random message.
             if (SecureActor.currentHP == 0)

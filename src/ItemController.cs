@@ -110,13 +110,13 @@ public class ItemController : MonoBehaviour
     }
 
     /// <summary>
-    /// Each full set of six turns into one upgrade icon and one upgraded entry, while the six base
-    /// entries stay in the list. The icon loop stops only after seven removals, so it can remove
+    /// Each full set of six without its upgrade yet turns into one upgrade icon and one upgraded
+    /// entry, while the six base entries stay in the list. The icon loop stops only after seven removals, so it can remove
     /// one icon more than the set.
     /// </summary>
     public void EVFlagment(ItemType NItem) {
         if (itemStorage.Contains(NItem) && itemStorage.Where(item => item == NItem).Count() % 6 == 0) {
-            for (int j = 0; j < itemStorage.Where(item => item == NItem).Count() / 6; j++) {
+            for (int j = itemStorage.Where(item => item == NItem + 4).Count(); j < itemStorage.Where(item => item == NItem).Count() / 6; j++) {
                 int destroyCount = 0;
                 for (int i = 0; i < UIHub.ItemParent.childCount; i++) {
                     if (destroyCount > 6)
@@ -210,6 +210,7 @@ public class ItemController : MonoBehaviour
                     Destroy(UIHub.ItemParent.GetChild(i).gameObject);
                 }
             }
+            SetItemBtn();
             UIHub.ConsoleLogger.OutputLog("Use Ctrl Debris.");
         }
     }
@@ -256,7 +257,7 @@ public class ItemController : MonoBehaviour
         
         UIHub.GridControllers[GameFlags.curFlag().focusNum].mode = StageController.viewMode;
         
-        yield return new WaitUntil(()=>UIHub.GridControllers[GameFlags.curFlag().focusNum].setComplete = true);
+        yield return new WaitUntil(()=>UIHub.GridControllers[GameFlags.curFlag().focusNum].setComplete == true);
         UIHub.TilePrefabs[GameFlags.curFlag().focusNum].SetActive(true);
 
         var psysManagers = UIHub.GridParent.GetComponentsInChildren<JammerController>(true);
@@ -313,6 +314,7 @@ public class ItemController : MonoBehaviour
             Destroy(UIHub.ItemParent.GetChild(i).gameObject);
         }
         itemStorage.Clear();
+        SetItemBtn();
         UIHub.ConsoleLogger.OutputLog("Purge Debris.");
     }
 

@@ -58,12 +58,19 @@ public class JammerController : MonoBehaviour, IPointerClickHandler
     /// </summary>
     private void OnDestroy()
     {
-        GridController.protect = false;
+        if (jammerNum == Jammer.F4_Flow)
+        {
+            GridController.protect = false;
+        }
         GameController.TweenKiller(BlockCommon.ID);
     }
 
     public void OnPointerClick(PointerEventData eventData)
     {
+        if (!BlockCommon.touchable || !GridController.isActivated)
+        {
+            return;
+        }
         // While a freeze is active the tap uses up a turn straight away, and the real removal
         // waits for the clearFreeze event.
         if (StageController.UIHub.GimmickSetter.Stage07Freeze != null)

@@ -232,9 +232,10 @@ public class SecureActor : MonoBehaviour
             else
             {
                 // Picks a run of currentHP blocks in a row from okArray. For example, with 10
-                // blocks and HP 3 the start is 0 to 6, since the upper bound is exclusive.
-                point = Random.Range(0, okArray.Length - currentHP);
-                for (int i = point; i < point + currentHP; i++)
+                // blocks and HP 3 the start is 0 to 6, since the upper bound is exclusive. With
+                // fewer blocks than HP it guards them all.
+                point = Random.Range(0, Mathf.Max(0, okArray.Length - currentHP));
+                for (int i = point; i < Mathf.Min(point + currentHP, okArray.Length); i++)
                 {
                     onBlocks.Add(okArray[i]);
                 }
@@ -282,6 +283,7 @@ public class SecureActor : MonoBehaviour
         if (secureClone != null)
         {
             Destroy(secureClone);
+            secureClone = null;
         }
     }
 

@@ -24,9 +24,12 @@ public class Stage06Count : MonoBehaviour
                 UIHub.ConsoleLogger.countText.text = $"{i:0}";
                 yield return new WaitForSeconds(1.00f);
             }
-            // The result can appear during the countdown, and breaking here skips the scroll.
+            // The result can appear during the countdown; breaking here puts the log back and skips
+            // the scroll.
             if (UIHub.SubUIHub.result.activeSelf)
             {
+                UIHub.ConsoleLogger.countText.gameObject.SetActive(false);
+                UIHub.ConsoleLogger.logParent.alpha = 1f;
                 break;
             }
             Move(UIHub);

@@ -336,7 +336,7 @@ public class StageController : MonoBehaviour
 
         void DestroyBlock(BlockSetting block, float blockKillTime)
         {
-            if (block.BlockCommon.BlockCategory != BlockCategory.Jammer || block.BlockCommon.BlockCategory != BlockCategory.Letter)
+            if (block.BlockCommon.BlockCategory != BlockCategory.Jammer && block.BlockCommon.BlockCategory != BlockCategory.Letter)
             {
                 // Scoring stops adding once the score reaches the 999999999 cap that FlagInit
                 // clamps to.

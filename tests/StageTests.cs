@@ -181,10 +181,34 @@ public class StageTests
         Assert.Contains("SECURE:BOOT!", Log);
         Assert.Contains("text BootText: ＳＥＣＵＲＥ：ＢＯＯＴ\\n”Corundum”", Player.Run("look"));
         Assert.Equal(3, All<HPBlock>().Count(h => h.hpPanel != null));
+        var lost = All<HPBlock>().First(h => h.hpPanel != null).GetComponent<BlockSetting>();
+        lost.damage = 2;
+        lost.lostCh = 0;
+        foreach (var b in All<BlockSetting>().Where(b => b.GridController == lost.GridController && b.BlockCommon.y == lost.BlockCommon.y))
+            b.startColor = (BlockType)b.BlockCommon.x;
+        TapAt(lost, 0.1f);
+        Assert.Equal(2, Hub.SecureActor.currentHP);
+        Player.Run("wait 1");
+        Assert.Contains(All<Animator>(), a => a.name == "Secure(Clone)" && a.gameObject.activeSelf);
         for (int i = 0; i < 6 && Hub.SecureActor.currentHP > 0; i++) TapAt(All<HPBlock>().First(h => h.hpPanel != null), 12);
         Player.Run("wait 2");
         Assert.Null(Hub.SecureActor.onGrid);
         Assert.InRange(Score - 1000001, 3 * 100000, 3 * 100000 + 99999);
+        Assert.Empty(EngineHost.Errors);
+    });
+
+    [Fact]
+    public void TheSecureGuardsEveryBlockOfALayerWithFewerBlocksThanItsHP() => Sandbox.Run(() =>
+    {
+        Play(1);
+        var normal = All<BlockSetting>().Where(b => b.GridController == Hub.GridControllers[0] && b.BlockCommon.BlockCategory == BlockCategory.Normal)
+            .GroupBy(b => b.BlockCommon.y).Select(row => row.First()).ToList();
+        foreach (var b in All<BlockSetting>().Where(b => b.GridController == Hub.GridControllers[0] && !normal.Take(2).Contains(b))) UnityEngine.Object.Destroy(b.gameObject);
+        Player.Run("wait 0.1");
+        Hub.StageController.stageScore = 1000001;
+        normal[0].lostCh = 90;
+        TapAt(normal[0], 2);
+        Assert.Equal(2, All<HPBlock>().Count(h => h.hpPanel != null));
         Assert.Empty(EngineHost.Errors);
     });
 
@@ -303,6 +327,14 @@ public class StageTests
         Assert.Contains("Forced Restart.", Log);
         Assert.Equal(BlockType.Blue, block.startColor);
         Assert.Equal(1, Flag.turnCount);
+        Flag.turnCount = 0;
+        Hub.StageController.JammerHost.JammerAppear(0);
+        var jammer = Assert.Single(All<JammerController>());
+        for (int i = 0; i < 4; i++) TapAt(jammer, 0.1f);
+        Assert.Equal(7, Hub.GimmickSetter.Stage07Freeze.counter);
+        TapAt(jammer);
+        Assert.Equal(7, Hub.GimmickSetter.Stage07Freeze.counter);
+        Assert.True(jammer == null);
         Assert.Empty(EngineHost.Errors);
     });
 
@@ -317,6 +349,12 @@ public class StageTests
         Assert.Equal(1 - 64, Flag.turnCount);
         Assert.Contains("CODE 01 OPEN.", Log);
         Assert.Contains("text Score: スコア：0\\nコード：B", Player.Run("look"));
+        Hub.StageCreater.codes[1].sets = new[] { new BreakCode.codeSet { codeNum = Alphabet.B, codeCleared = true }, new BreakCode.codeSet { codeNum = Alphabet.B } };
+        Tap("0 0");
+        Assert.Equal(2, Flag.focusNum);
+        Flag.mode = DuggerMode.Dee_OverClock;
+        Dig(1.5f);
+        Assert.Contains(Hub.GridControllers[2].GetComponentsInChildren<BlockSetting>(), b => b.BlockCommon.BlockCategory == BlockCategory.Letter);
         Assert.Empty(EngineHost.Errors);
     });
 
@@ -517,6 +555,8 @@ public class StageTests
         Assert.Equal(DuggerMode.Altra, Flag.mode);
         Tap("2 -2");
         Assert.Equal(DuggerMode.Deete, Flag.mode);
+        for (int i = 0; i < 12; i++) { Items.GetFlagment(ItemType.Dee); Player.Run("wait 0.1"); }
+        Assert.Equal(2, Items.itemStorage.Count(t => t == ItemType.Dee_EV));
     });
 
     [Fact]
@@ -592,6 +632,7 @@ public class StageTests
         Tap("Purge");
         Assert.Equal(7 - 3 * 4, Flag.turnCount);
         Assert.Empty(Items.itemStorage);
+        Assert.DoesNotContain("tap Dee (", Player.Run("look"));
         for (int i = 0; i < 14; i++) Items.GetFlagment((ItemType)(i % 3));
         Player.Run("wait 0.1");
         Tap("0 -5");
@@ -630,7 +671,9 @@ public class StageTests
     {
         Play(3);
         Hub.StageController.JammerHost.JammerAppear(3);
+        Hub.StageController.JammerHost.JammerAppear(0);
         Player.Run("wait 0.5");
+        TapAt(All<JammerController>().Single(j => j.jammerNum != Jammer.F4_Flow));
         Assert.True(Hub.GridControllers[0].protect);
         Colour(BlockType.Red, (0, 7));
         var look = Player.Run("tap 0 -7") + Player.Run("look");
