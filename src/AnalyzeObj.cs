@@ -23,6 +23,9 @@ public class AnalyzeObj : MonoBehaviour
         nameText.text = info.flagName + " - " + info.flagCost.ToString("0") + "pt";
         icon.sprite = info.flagIcon;
         btn.onClick.AddListener(() => { AnalyzeHome.OpenDetail(flagNum); });
+        // The first OnEnable ran before info was set, so a fragment already gotten gets its look
+        // here.
+        OnEnable();
     }
 
     /// <summary>

@@ -105,6 +105,8 @@ public class EndCredit : MonoBehaviour
     }
 
     void ToTitle() {
+        // Runs once: a later click or frame at the end cue no longer reaches Update.
+        enabled = false;
         if (DOTween.TweensById(ID) != null) {
             // Kill(true) completes each tween before removing it, so every fade ends at its final
             // value.

@@ -119,11 +119,13 @@ public class EventStarter : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears skip first, or Update would call EndEvent again on every frame.
+    /// Clears skip first, or Update would call EndEvent again on every frame, and stops the story,
+    /// or a skipped one would end the event again when it finishes.
     /// </summary>
     void EndEvent()
     {
         GameTemp.skip = false;
+        StopAllCoroutines();
         
         Coroutine = null;
 

@@ -65,10 +65,13 @@ public class MusicSetting : MonoBehaviour
 
 	void OnDestroy()
 	{
+		// Only the kept instance kills the shared tweens; a copy destroying itself leaves them.
 		if(this == instance)
-		_instance = null;
+		{
+			_instance = null;
+			GameController.TweenKiller(ID);
+		}
 		SceneManager.sceneLoaded -= OnSceneLoaded;
-		GameController.TweenKiller(ID);
 	}
 
 

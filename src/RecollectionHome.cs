@@ -214,20 +214,20 @@ public class RecollectionHome : MonoBehaviour
                 detailText.text = "この座標には戻れません";
                 return;
             }
-            // Rewinding forks a new timeline keyed by the count of existing lines, and the front
-            // line moves to the event just before the target.
-            int newkey = GameFlags.flags.Count;
-            GameFlags.flags.Add(newkey, newLine(toEvent));
-            GameFlags.curLine = newkey;
-            GameFlags.frontLine = toEvent - 1;
-            var temp = GameBase.TalkEvent.routeN.First(x => x.eventName == GameFlags.frontLine);
+            var temp = GameBase.TalkEvent.routeN.First(x => x.eventName == toEvent - 1);
             //行けないシーンなら -> 停止
             if (temp.moveType == MoveType.Stage)
             {
                 detailText.text = "この座標には戻れません";
                 return;
             }
-            else if (temp.nextEvent != EventName.None && !GameController.isSceneKnown(temp.nextEvent))
+            // Rewinding forks a new timeline keyed by the count of existing lines, and the front
+            // line moves to the event just before the target.
+            int newkey = GameFlags.flags.Count;
+            GameFlags.flags.Add(newkey, newLine(toEvent));
+            GameFlags.curLine = newkey;
+            GameFlags.frontLine = toEvent - 1;
+            if (temp.nextEvent != EventName.None && !GameController.isSceneKnown(temp.nextEvent))
             {
                 GameController.WaitEventList(temp.nextEvent);
                 FadeManager.FadeName(temp.moveType.ToString());
@@ -242,9 +242,9 @@ public class RecollectionHome : MonoBehaviour
         GameLogLine nextLine = new GameLogLine(GameFlags.flags[GameFlags.curLine]);
 
         nextLine.timeLine = nextLine.timeLine.ToDictionary(entry => entry.Key, entry => entry.Value);
-        // Removes keys from the timeline count down to the target event, which drops the target
-        // and every later event by enum value.
-        for (int i = (int)nextLine.timeLine.Count; i >= (int)eve; i--)
+        // Removes keys from the timeline's latest event down to the target event, which drops the
+        // target and every later event by enum value.
+        for (int i = (int)nextLine.timeLine.Keys.Max(); i >= (int)eve; i--)
         {
             EventName key = (EventName)Enum.ToObject(typeof(EventName), i);
             nextLine.timeLine.Remove(key);

@@ -49,17 +49,19 @@ public class TalkController : MonoBehaviour
         string CRLF = "\r\n";
         string CR = "\r";
         string LF = "\n";
+        // Split takes the first separator that matches at a place, so the longer breaks come
+        // first.
         return new string[]
         {
-            glyph + CR + CR,
-            glyph + LF + CR,
             glyph + CRLF + CRLF,
-            glyph + CR + LF,
-            glyph + LF + LF,
-            glyph + CRLF + CRLF,
+            glyph + CRLF + CR,
+            glyph + CRLF + LF,
             glyph + CR + CRLF,
             glyph + LF + CRLF,
-            glyph + CRLF + CRLF
+            glyph + CR + CR,
+            glyph + LF + CR,
+            glyph + CR + LF,
+            glyph + LF + LF
         };
     }
     private void OnDestroy()

@@ -80,8 +80,8 @@ public class VolumeTuner : MonoBehaviour
     }
 
     /// <summary>
-    /// Deletes the save file and resets the volumes and testClear in memory, then goes back to the
-    /// title screen.
+    /// Deletes the save file and resets the volumes (flags, mixer and sliders) and testClear in
+    /// memory, then goes back to the title screen.
     /// </summary>
     public void DeleteData()
     {
@@ -90,6 +90,8 @@ public class VolumeTuner : MonoBehaviour
         GameFlags.sideFlags.BGMVol = GameBase.volumeDB[8];
         GameFlags.sideFlags.SEVol = GameBase.volumeDB[8];
         GameFlags.sideFlags.testClear = false;
+        // Puts the mixer and the sliders on the reset levels, so OnDisable saves those.
+        Start();
         FadeManager.FadeName("Title");
     }
 }

@@ -217,17 +217,22 @@ public class HomeTests
         Assert.DoesNotContain("ログ01", look);
         Player.Run("tap SortAll");
         Assert.Contains("text AnalyzeRowName: ログ03\n", Player.Run("look"));
+        FadeManager.FadeName("Home");
+        Player.Run("wait 1");
+        Player.Run("tap Analyze");
+        Assert.Contains("text AnalyzeRowName: ログ03\n", Player.Run("look"));
     });
 
     [Fact]
     public void RecollectionListsCommitsNewestFirstShowsDetailAndRewindForks() => Sandbox.Run(() =>
     {
-        Known(EventName.ExecuteCtl);
+        Known(EventName.突入_オンプ);
+        foreach (var e in Story.SkipWhile(e => e <= EventName.回想_イータとフェリカ)) GameController.AddScene(e);
         Sandbox.TapStart();
         Player.Run("tap Recollection");
         var look = Player.Run("look");
         var commits = look.Split('\n').Where(l => l.StartsWith("text CommitLabel: ")).Select(l => l.Substring(18)).ToArray();
-        Assert.Equal(Story.Skip(1).Reverse().Select(e => e.ToString().Replace("_", "/")), commits);
+        Assert.Equal(Story.Skip(1).Where(e => e != EventName.回想_イータとフェリカ).Reverse().Select(e => e.ToString().Replace("_", "/")), commits);
         Assert.Contains("text RecHeader: 0", look);
         Assert.Contains("text RecDetail: 基準点0：ExecuteCtl", look);
 

@@ -459,6 +459,9 @@ public class StageTests
         Tap("DeleteData", 1);
         Assert.False(ES3.FileExists());
         Assert.Equal("Title", Scene);
+        Assert.Equal(GameBase.volumeDB[8], GameFlags.sideFlags.BGMVol);
+        Assert.True(tuner.mixer.GetFloat("SE", out se));
+        Assert.Equal(GameBase.volumeDB[8], se);
     });
 
     [Fact]

@@ -103,6 +103,7 @@ public class StoryTests
     public void DialogueLogShowsTheLinesSaidWithTheirSpeaker() => Sandbox.Run(() =>
     {
         PlayEvent(EventName.対話_信頼の起点);
+        GameBase.charaDict["ディー"].face[0] = null;
         ClickUntil("text Serif: ディーです。");
         Player.Run("tap Log");
         Assert.Contains("text SerifLogText: ディー:\\nはじめまして、ジズ。\\n\\nディー:\\nディーです。\\n\\n\n", Player.Look());
@@ -252,10 +253,17 @@ public class StoryTests
     [Fact]
     public void MonologueHidesTheCharacterAndJizsName() => Sandbox.Run(() =>
     {
-        PlayEvent(EventName.独白_誰かの決意);
+        Player.Start(Sandbox.SaveFolder());
+        Player.Wait(0.5f);
+        var info = GameBase.TalkEvent.routeN.First(s => s.eventName == EventName.独白_誰かの決意);
+        // Mixed line endings: a CRLF, then a lone LF after each block marker.
+        info.detail = new TextAsset(info.detail.text.Replace("|||||\n\n", "|||||\r\n\n"));
+        GameController.WaitEventList(EventName.独白_誰かの決意);
+        GameController.GoEvent();
         Assert.Contains("text Serif: だれかが きめた。", ClickUntil("だれかが きめた。"));
         Assert.DoesNotContain("text Name:", Player.Look());
         Assert.Null(Find<RefFacer>());
+        Assert.Contains("text Serif: だから ほる。", ClickUntil("だから ほる。"));
     });
 
     [Fact]

@@ -61,5 +61,7 @@ namespace UnityEngine
             if (routine == null) return;
             foreach (var co in Coroutines.Running.Where(c => c.m_owner == this && c.m_root == routine).ToArray()) co.Stop();
         }
+
+        public void StopAllCoroutines() => Coroutines.StopAll(this);
     }
 }

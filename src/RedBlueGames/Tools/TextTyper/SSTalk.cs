@@ -128,8 +128,11 @@ namespace RedBlueGames.Tools.TextTyper
                 faceImage.type = UnityEngine.UI.Image.Type.Simple;
                 faceImage.SetNativeSize();
                 // Turns the sprite's pixel pivot into a 0 to 1 ratio, e.g. pivot (64, 0) on a 128
-                // by 256 sprite gives (0.5, 0).
-                faceRect.pivot = new Vector2(faceImage.sprite.pivot.x / faceImage.sprite.rect.width, faceImage.sprite.pivot.y / faceImage.sprite.rect.height);
+                // by 256 sprite gives (0.5, 0). A line without a face keeps the pivot.
+                if (face != null)
+                {
+                    faceRect.pivot = new Vector2(faceImage.sprite.pivot.x / faceImage.sprite.rect.width, faceImage.sprite.pivot.y / faceImage.sprite.rect.height);
+                }
 
                 
                 // Fades in over 0.16 s only when the face is fully transparent. The tween carries
