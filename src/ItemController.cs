@@ -111,8 +111,8 @@ public class ItemController : MonoBehaviour
 
     /// <summary>
     /// Each full set of six without its upgrade yet turns into one upgrade icon and one upgraded
-    /// entry, while the six base entries stay in the list. The icon loop stops only after seven removals, so it can remove
-    /// one icon more than the set.
+    /// entry, while the six base entries stay in the list. The icon loop stops only after seven
+    /// removals, so it can remove one icon more than the set.
     /// </summary>
     public void EVFlagment(ItemType NItem) {
         if (itemStorage.Contains(NItem) && itemStorage.Where(item => item == NItem).Count() % 6 == 0) {
