@@ -175,13 +175,13 @@ public class BlockSetting : MonoBehaviour, IPointerClickHandler
             // of damaging this block.
             if (GridController.protect)
             {
-                var fLOWController = UnityEngine.Object.FindObjectsByType<JammerController>(FindObjectsSortMode.None);
-                for (int i = 0; i < fLOWController.Length; i++)
+                var jammers = UnityEngine.Object.FindObjectsByType<JammerController>(FindObjectsSortMode.None);
+                for (int i = 0; i < jammers.Length; i++)
                 {
-                    if (Jammer.F4_Flow == fLOWController[i].jammerNum)
+                    if (Jammer.F4_Flow == jammers[i].jammerNum)
                     {
                         BlockCommon.PopMessage("GUARD");
-                        fLOWController[i].KillJammer();
+                        jammers[i].KillJammer();
                         break;
                     }
                 }
@@ -256,7 +256,7 @@ public class BlockSetting : MonoBehaviour, IPointerClickHandler
 
                 if (BlockCommon.BlockCategory != BlockCategory.Item && BlockCommon.BlockCategory != BlockCategory.Jammer)
                 {
-                    if (startColor > 0)
+                    if (startColor > BlockType.Blue)
                     {
                         startColor--;
                     }
@@ -308,7 +308,7 @@ public class BlockSetting : MonoBehaviour, IPointerClickHandler
     {
         // Shared non-tutorial hit: costs 5 of lostCh and recolours, but only on a touchable,
         // visible, active block.
-        void def()
+        void NormalCrack()
         {
             if (BlockCommon.touchable && !ghost && GridController.isActivated)
             {
@@ -317,7 +317,7 @@ public class BlockSetting : MonoBehaviour, IPointerClickHandler
 
                 if (BlockCommon.BlockCategory != BlockCategory.Item && BlockCommon.BlockCategory != BlockCategory.Jammer)
                 {
-                    if ((int)startColor < 3)
+                    if (startColor < BlockType.Yellow)
                     {
                         startColor++;
                     }
@@ -350,7 +350,7 @@ public class BlockSetting : MonoBehaviour, IPointerClickHandler
 
                 if (BlockCommon.BlockCategory != BlockCategory.Item && BlockCommon.BlockCategory != BlockCategory.Jammer)
                 {
-                    if ((int)startColor < 3)
+                    if (startColor < BlockType.Yellow)
                     {
                         startColor++;
                     }
@@ -393,15 +393,15 @@ public class BlockSetting : MonoBehaviour, IPointerClickHandler
                 }
                 else
                 {
-                    def();
+                    NormalCrack();
                 }
             }
             else
             {
-                def();
+                NormalCrack();
             }
-            // Damage is applied even when def() skipped its own work for an untouchable or ghost
-            // block.
+            // Damage is applied even when NormalCrack() skipped its own work for an untouchable or
+            // ghost block.
             DamagePlus(true);
             LineAppear();
         }
@@ -487,11 +487,11 @@ public class BlockSetting : MonoBehaviour, IPointerClickHandler
                 BlockCommon.AnimSetting();
                 // Stage 9 plays the block animation first and delays the damage by half a second
                 // under popID, so it is cancelled with the block's pop-ups.
-                DOVirtual.DelayedCall(0.5f, () => { DamageInnner(tf); }).SetId(BlockCommon.popID);
+                DOVirtual.DelayedCall(0.5f, () => { DamageInner(tf); }).SetId(BlockCommon.popID);
             }
             else
             {
-                DamageInnner(tf);
+                DamageInner(tf);
             }
         }
     }
@@ -500,7 +500,7 @@ public class BlockSetting : MonoBehaviour, IPointerClickHandler
     /// The block breaks only while lostCh is below lostMo (20); otherwise each hit lowers lostCh by
     /// one. Two breaks are allowed and a third destroys it.
     /// </summary>
-    void DamageInnner(bool tf = false)
+    void DamageInner(bool tf = false)
     {
         if (lostMo > lostCh)
         {

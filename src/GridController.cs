@@ -141,8 +141,8 @@ public class GridController : MonoBehaviour
                 {
                     if(SpriteGlows[i].gameObject != null)
                     {
-                        BlockSetting iniBlockSetting = SpriteGlows[i].gameObject.GetComponent<BlockSetting>();
-                        if (iniBlockSetting != null && iniBlockSetting.BlockCommon != null && iniBlockSetting.blockNum == iniBlockSetting.rightNum)
+                        BlockSetting blockSetting = SpriteGlows[i].gameObject.GetComponent<BlockSetting>();
+                        if (blockSetting != null && blockSetting.BlockCommon != null && blockSetting.blockNum == blockSetting.rightNum)
                         {
                             if (SpriteGlows[i].OutlineWidth != 1)
                             {
@@ -174,25 +174,25 @@ public class GridController : MonoBehaviour
     /// into 14 rows by lines ending in "-", and each row into letters by "_". A row may hold at
     /// most 4 letters because each cloneLine has 4 slots.
     /// </summary>
-    private void SetBlock(int layer)
+    private void SetBlock(int section)
     {
         string[] stageSeparator = new string[] {"\r\n////","\n////","\r////"};
         string[] stageText = posOrder.text.Split(stageSeparator,System.StringSplitOptions.None);
 
-        string[] separator = new string[] { "-\r\n" ,"-\n","-\r"};
-        string[] layerText = stageText[layer].Split(separator, System.StringSplitOptions.None);
+        string[] rowSeparator = new string[] { "-\r\n" ,"-\n","-\r"};
+        string[] rows = stageText[section].Split(rowSeparator, System.StringSplitOptions.None);
         
         for (int i = 0; i < 14; i++)
         {
-            string[] separator2 = new string[] { "_"};
-            string[] blockNums = layerText[i].Split(separator2, System.StringSplitOptions.None);
+            string[] letterSeparator = new string[] { "_"};
+            string[] blockNums = rows[i].Split(letterSeparator, System.StringSplitOptions.None);
 
             blockClone[i].cloneLine = new GameObject[4];
             jammerClone[i] = new GameObject[4];
 
             // The colour index starts at a random point and moves 1 or 2 steps each block, mod 4,
             // so two neighbouring normal blocks in a row never share a colour.
-            int aaa = Random.Range(0, 4);
+            int colorIndex = Random.Range(0, 4);
             
             for (int j = 0; j < blockNums.Length; j++)
             {
@@ -207,7 +207,7 @@ public class GridController : MonoBehaviour
                 blockSetting.GridController = this;
                 blockCommon.GridController = this;
                 blockSetting.StageController = StageController;
-                blockSetting.crack = GameBase.IroiroEvent.Skins[layer].crackSE;
+                blockSetting.crack = GameBase.IroiroEvent.Skins[section].crackSE;
                 
                 blockCommon.y = i;
                 blockCommon.x = j;
@@ -243,16 +243,14 @@ public class GridController : MonoBehaviour
                 }
                 else
                 {
-                    aaa += Random.Range(1, 3);
-                    blockSetting.startColor =
-                        (BlockType) System.Enum.ToObject(typeof (BlockType), (BlockType) System.Enum.ToObject(typeof (BlockType), aaa%4));
+                    colorIndex += Random.Range(1, 3);
+                    blockSetting.startColor = (BlockType)(colorIndex % 4);
                     
                     blockCommon.BlockAsset = nBlock[(int)blockSetting.startColor];
                     // The shown letter is random but never J or Z: those are moved one value down,
                     // so special letters only appear where the layout places them.
                     blockSetting.blockNum =
-                        (Alphabet) System.Enum.ToObject(typeof (Alphabet),
-                            Random.Range(0, System.Enum.GetValues(typeof (Alphabet)).Length));
+                        (Alphabet)Random.Range(0, System.Enum.GetValues(typeof (Alphabet)).Length);
                     blockCommon.BlockCategory = BlockCategory.Normal;
                     if(blockSetting.blockNum == Alphabet.J || blockSetting.blockNum == Alphabet.Z)
                     {
@@ -292,9 +290,9 @@ public class GridController : MonoBehaviour
         SpriteGlows = GetComponentsInChildren<SpriteGlowEffect>();
         
         SetBlockColor();
-        foreach (TutorialBlock tutorialBlocks in gameObject.GetComponentsInChildren<TutorialBlock>())
+        foreach (TutorialBlock tutorialBlock in gameObject.GetComponentsInChildren<TutorialBlock>())
         {
-            tutorialBlocks.TutorialPlayer = StageController.UIHub.SubUIHub.TutorialPlayer;
+            tutorialBlock.TutorialPlayer = StageController.UIHub.SubUIHub.TutorialPlayer;
         }
         
         setComplete = true;

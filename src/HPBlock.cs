@@ -13,7 +13,7 @@ public class HPBlock : MonoBehaviour
 
     void Start()
     {
-        Vector3 p = hpPanel.transform.parent.transform.InverseTransformPoint(this.transform.position);
+        Vector3 p = hpPanel.transform.parent.InverseTransformPoint(this.transform.position);
         hpPanel.transform.localPosition = new Vector3(p.x, p.y, 0);
     }
 

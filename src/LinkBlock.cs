@@ -13,7 +13,7 @@ public class LinkBlock : MonoBehaviour
     {
         // Places the panel over the block inside its own parent, keeping the panel's depth at
         // zero.
-        Vector3 p = linkPanel.transform.parent.transform.InverseTransformPoint(this.transform.position);
+        Vector3 p = linkPanel.transform.parent.InverseTransformPoint(this.transform.position);
         linkPanel.transform.localPosition = new Vector3(p.x, p.y, 0);
         blockSetting.TapBlock.AddListener(LinkLayer);
         blockSetting.DisableBlock.AddListener(CancelLink);

@@ -18,13 +18,13 @@ public class NoiseBlock: MonoBehaviour
         Destroy(this.gameObject, 0.2f);
     }
 
-    public void NoiseStart(float time, int secNum, int i)
+    public void NoiseStart(float time, int secNum, int noiseColor)
     {
         DOVirtual.DelayedCall(time, () => 
         {
             BlockCommon.Animator.gameObject.SetActive(true);
             BlockCommon.Animator.SetInteger("noiseInt", secNum);
-            BlockCommon.Animator.SetInteger("noiseColorInt", i);
+            BlockCommon.Animator.SetInteger("noiseColorInt", noiseColor);
         }).SetId(BlockCommon.ID);
     }
 

@@ -36,8 +36,8 @@ public class Stage02Link : MonoBehaviour
         // Once every block carries a LinkBlock, further taps add nothing.
         if (blocks.Any(o => o.gameObject.GetComponent<LinkBlock>() == null))
         {
-            var blocksZero = blocks.Where(o => o.gameObject.GetComponent<LinkBlock>() == null).ToArray();
-            var block = blocksZero[Random.Range(0, blocksZero.Length)];
+            var unlinkedBlocks = blocks.Where(o => o.gameObject.GetComponent<LinkBlock>() == null).ToArray();
+            var block = unlinkedBlocks[Random.Range(0, unlinkedBlocks.Length)];
             var link = block.gameObject.AddComponent<LinkBlock>();
             link.linkPanel = Instantiate(UIHub.GimmickSetter.linkPanel, UIHub.gimmickParent);
             link.blockSetting = block;

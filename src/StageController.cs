@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using DG.Tweening;
-using System;
 
 public class StageController : MonoBehaviour
 {
@@ -38,7 +37,7 @@ public class StageController : MonoBehaviour
     /// only half the limit counts: a limit of 40 with 5 turns used shows 15. The game-over check in
     /// LateUpdate still uses the full limit.
     /// </summary>
-    private int currentTurn()
+    private int TurnsLeft()
     {
         if (GameFlags.curFlag().stageNum == 2 && GameFlags.curFlag().stageTalkLv[2] == 0)
         {
@@ -88,7 +87,7 @@ public class StageController : MonoBehaviour
         {
             TurnSet();
 
-            // This uses the full stage limit, not the halved count that currentTurn shows on stage
+            // This uses the full stage limit, not the halved count that TurnsLeft shows on stage
             // 2.
             if (GameFlags.curFlag().turnCount >= GameBase.StageInfo[GameFlags.curFlag().stageNum].turnLimit)
             {
@@ -179,10 +178,10 @@ public class StageController : MonoBehaviour
         // skipped entirely. A single block never scores.
         if (UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[i].cloneLine != null)
         {
-            BlockSetting[] BlockSetting = new BlockSetting[4];
+            BlockSetting[] lineBlocks = new BlockSetting[4];
             BlockSetting[] itemBlockSetting = new BlockSetting[4];
-            int num = 0;
-            int itemNum = 0;
+            int blockCount = 0;
+            int itemCount = 0;
 
             for (int j = 0; j < 4; j++)
             {
@@ -190,33 +189,33 @@ public class StageController : MonoBehaviour
                 {
                     if (UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[i].cloneLine[j].GetComponent<BlockSetting>().BlockCommon.BlockCategory == BlockCategory.Item)
                     {
-                        itemBlockSetting[itemNum] = UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[i].cloneLine[j].GetComponent<BlockSetting>();
-                        itemNum++;
+                        itemBlockSetting[itemCount] = UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[i].cloneLine[j].GetComponent<BlockSetting>();
+                        itemCount++;
                     }else if (UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[i].cloneLine[j].GetComponent<BlockSetting>().BlockCommon.BlockCategory == BlockCategory.Letter)
                     {
 
                     }
                     else
                     {
-                        BlockSetting[num] = UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[i].cloneLine[j].GetComponent<BlockSetting>();
-                        num++;
+                        lineBlocks[blockCount] = UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[i].cloneLine[j].GetComponent<BlockSetting>();
+                        blockCount++;
                     }
                 }
             }
 
-            if (BlockSetting[0] != null && BlockSetting[0].BlockCommon.touchable)
+            if (lineBlocks[0] != null && lineBlocks[0].BlockCommon.touchable)
             {
-                if (num == 2 && BlockSetting[0].startColor == BlockSetting[1].startColor)
+                if (blockCount == 2 && lineBlocks[0].startColor == lineBlocks[1].startColor)
                 {
-                    GetScore(i, BlockSetting, itemBlockSetting);
+                    GetScore(i, lineBlocks, itemBlockSetting);
                 }
-                else if (num == 3 && BlockSetting[0].startColor == BlockSetting[1].startColor && BlockSetting[0].startColor == BlockSetting[2].startColor)
+                else if (blockCount == 3 && lineBlocks[0].startColor == lineBlocks[1].startColor && lineBlocks[0].startColor == lineBlocks[2].startColor)
                 {
-                    GetScore(i, BlockSetting, itemBlockSetting);
+                    GetScore(i, lineBlocks, itemBlockSetting);
                 }
-                else if (num == 4 && BlockSetting[0].startColor == BlockSetting[1].startColor && BlockSetting[0].startColor == BlockSetting[2].startColor && BlockSetting[0].startColor == BlockSetting[3].startColor)
+                else if (blockCount == 4 && lineBlocks[0].startColor == lineBlocks[1].startColor && lineBlocks[0].startColor == lineBlocks[2].startColor && lineBlocks[0].startColor == lineBlocks[3].startColor)
                 {
-                    GetScore(i, BlockSetting, itemBlockSetting);
+                    GetScore(i, lineBlocks, itemBlockSetting);
                 }
             }
         }
@@ -230,10 +229,10 @@ public class StageController : MonoBehaviour
     {
         if (UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[i] != null)
         {
-            BlockSetting[] BlockSetting = new BlockSetting[4];
+            BlockSetting[] lineBlocks = new BlockSetting[4];
             BlockSetting[] itemBlockSetting = new BlockSetting[4];
-            int num = 0;
-            int itemNum = 0;
+            int blockCount = 0;
+            int itemCount = 0;
 
             for (int j = 0; j < 4; j++)
             {
@@ -241,26 +240,26 @@ public class StageController : MonoBehaviour
                 {
                     if (UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[i].cloneLine[j].GetComponent<BlockSetting>().BlockCommon.BlockCategory == BlockCategory.Item)
                     {
-                        itemBlockSetting[itemNum] = UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[i].cloneLine[j].GetComponent<BlockSetting>();
-                        itemNum++;
+                        itemBlockSetting[itemCount] = UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[i].cloneLine[j].GetComponent<BlockSetting>();
+                        itemCount++;
                     }
                     else
                     {
-                        BlockSetting[num] = UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[i].cloneLine[j].GetComponent<BlockSetting>();
-                        num++;
+                        lineBlocks[blockCount] = UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[i].cloneLine[j].GetComponent<BlockSetting>();
+                        blockCount++;
                     }
                 }
             }
             
             // Item blocks alone do not trigger scoring.
-            if (BlockSetting[0] != null)
+            if (lineBlocks[0] != null)
             {
-                GetScore(i, BlockSetting, itemBlockSetting);
+                GetScore(i, lineBlocks, itemBlockSetting);
             }
         }
     }
 
-    private void GetScore(int i, BlockSetting[] BlockSetting, BlockSetting[] itemBlockSetting)
+    private void GetScore(int i, BlockSetting[] lineBlocks, BlockSetting[] itemBlockSetting)
     {
         FocusSet(i);
         int killTime = 1;
@@ -271,19 +270,19 @@ public class StageController : MonoBehaviour
         // the one before it. Two plain blocks pop at 0.2s and 0.4s and are destroyed at 0.3s and
         // 0.5s. Their mark sprites swap in at 0.6s and 0.8s. A JZ block uses the current slot
         // without moving it forward.
-        for (int j = 0; j < BlockSetting.Length; j++)
+        for (int j = 0; j < lineBlocks.Length; j++)
         {
             // The trail is scheduled when j reaches the last index, whether or not that slot holds
             // a block. So it always runs once per scored line.
-            if (j == (BlockSetting.Length - 1))
+            if (j == (lineBlocks.Length - 1))
             {
                 DOVirtual.DelayedCall(0.2f, delegate { TrailSwipe(i); }).SetId(ID);
             }
 
-            if (BlockSetting[j] != null)
+            if (lineBlocks[j] != null)
             {
-                BlockSetting tempBlockSetting = BlockSetting[j];
-                BlockCommon tempBlockCommon = BlockSetting[j].BlockCommon;
+                BlockSetting tempBlockSetting = lineBlocks[j];
+                BlockCommon tempBlockCommon = lineBlocks[j].BlockCommon;
                 // Clearing touchable stops ScoreLine from scoring this block again while its
                 // destroy is still waiting.
                 tempBlockCommon.touchable = false;
@@ -300,7 +299,7 @@ public class StageController : MonoBehaviour
                 }
                 else
                 {
-                    DestroyBlock(BlockSetting[j], 0.2f * killTime + 0.1f);
+                    DestroyBlock(lineBlocks[j], 0.2f * killTime + 0.1f);
                     SpriteRenderer tempSprite = tempBlockCommon.blockRenderer;
                     DOVirtual.DelayedCall(0.2f * killTime, delegate { tempBlockCommon.PopMessage("GROK!"); }).SetId(ID);
                     killTime++;
@@ -381,10 +380,10 @@ public class StageController : MonoBehaviour
 
     private void TrailSwipe(int y)
     {
-        GameObject focusPrefab = Instantiate(UIHub.trail, UIHub.GridParent);
-        focusPrefab.transform.localPosition = new Vector3(-0.4f, y * -1 + 6, 0);
-        focusPrefab.SetActive(true);
-        focusPrefab.transform.DOMoveX(3.5f, 0.5f).SetRelative();
+        GameObject trail = Instantiate(UIHub.trail, UIHub.GridParent);
+        trail.transform.localPosition = new Vector3(-0.4f, y * -1 + 6, 0);
+        trail.SetActive(true);
+        trail.transform.DOMoveX(3.5f, 0.5f).SetRelative();
         UIHub.ConsoleLogger.OutputLog("Grok Data!");
     }
 
@@ -406,7 +405,7 @@ public class StageController : MonoBehaviour
     {
         MissionSet();
         FlagInit();
-        UIHub.texts[0].text = currentTurn().ToString("00");
+        UIHub.texts[0].text = TurnsLeft().ToString("00");
         UIHub.texts[2].text = (GameFlags.curFlag().focusNum + 1).ToString("00") + "<size=16> / " + UIHub.TilePrefabs.Length.ToString("00") + "</size>";
         UIHub.texts[3].text = "スコア：" + stageScore.ToString("0") + "\n" + mission;
         // The tint stays white until half the turn limit is used, then turns red by the end. With
@@ -415,7 +414,7 @@ public class StageController : MonoBehaviour
         UIHub.alert.color = new Color(1, alert, alert, 1);
         // The warning flash and sound play on every refresh once the turns left drop to the number
         // of layers or fewer.
-        if(currentTurn() <= UIHub.Tiles.Length)
+        if(TurnsLeft() <= UIHub.Tiles.Length)
         {
             StageColorChanger.GlitchFlash(0.5f);
             PlaySE(UIHub.SE[13]);
@@ -428,7 +427,7 @@ public class StageController : MonoBehaviour
         // The stage 2 event fires only when exactly 12 halved turns remain and no tutorial is
         // showing.
         if (GameFlags.curFlag().stageNum == 2 && GameFlags.curFlag().stageTalkLv[2] == 0 && !UIHub.SubUIHub.tutorial.activeSelf &&
-            currentTurn() == 12)
+            TurnsLeft() == 12)
         {
             StartCoroutine(UIHub.SubUIHub.TutorialPlayer.Set02Event());
         }
@@ -446,22 +445,21 @@ public class StageController : MonoBehaviour
         {
             if (GameFlags.curFlag().focusNum < 9)
             {
-                // This local shadows the field. The assignment below uses this.mission on purpose.
-                string mission = "";
+                string codeDigits = "";
                 for(int i = 0; i < UIHub.StageCreater.codes[GameFlags.curFlag().focusNum].sets.Length; i++)
                 {
                     if (UIHub.StageCreater.codes[GameFlags.curFlag().focusNum].sets[i].codeCleared)
                     {
                         // Cleared code digits are greyed out but stay in place, so the digit order
                         // matches the sets.
-                        mission += ("<color=#585858>" + UIHub.StageCreater.codes[GameFlags.curFlag().focusNum].sets[i].codeNum.ToString() + "</color>");
+                        codeDigits += ("<color=#585858>" + UIHub.StageCreater.codes[GameFlags.curFlag().focusNum].sets[i].codeNum.ToString() + "</color>");
                     }
                     else
                     {
-                        mission += UIHub.StageCreater.codes[GameFlags.curFlag().focusNum].sets[i].codeNum.ToString();
+                        codeDigits += UIHub.StageCreater.codes[GameFlags.curFlag().focusNum].sets[i].codeNum.ToString();
                     }
                 }
-                this.mission = "コード：" + mission;
+                mission = "コード：" + codeDigits;
             }else 
             {
                 mission = "イータにふれる";
@@ -496,7 +494,7 @@ public class StageController : MonoBehaviour
             // rises every three stages: stage 7 gives 7/3 + 1 = 3.
             if (stageScore > 1000000f + secureBonus)
             {
-                UIHub.SecureActor.secNum = (Secure)Enum.ToObject(typeof(Secure), GameFlags.curFlag().stageNum / 3 + 1);
+                UIHub.SecureActor.secNum = (Secure)(GameFlags.curFlag().stageNum / 3 + 1);
                 UIHub.SecureActor.Init(GameFlags.curFlag().focusNum);
             }
         }
@@ -601,13 +599,13 @@ public class StageController : MonoBehaviour
         GridMove(GameFlags.curFlag().focusNum - dir);
     }
 
-    public void GridMove(int distination)
+    public void GridMove(int destination)
     {
         // The old layer drops to no viewer mode first. The new layer gets viewMode only when its
         // scale tween finishes.
         SetViewerMode(GameFlags.curFlag().focusNum, ViewerMode.None);
 
-        GameFlags.curFlag().focusNum = distination;
+        GameFlags.curFlag().focusNum = destination;
 
         for (int i = 0; i < UIHub.TilePrefabs.Length; i++)
         {
@@ -625,7 +623,7 @@ public class StageController : MonoBehaviour
 
                 // Reaching the last layer unlocks the next stage once only. The flag check keeps
                 // the log and sound from repeating.
-                if (GameFlags.curFlag().stageNum != 10 && GameFlags.curFlag().focusNum == (UIHub.TilePrefabs).Length - 1 && !GameFlags.curFlag().stageFlags[GameFlags.curFlag().stageNum + 1])
+                if (GameFlags.curFlag().stageNum != 10 && GameFlags.curFlag().focusNum == UIHub.TilePrefabs.Length - 1 && !GameFlags.curFlag().stageFlags[GameFlags.curFlag().stageNum + 1])
                 {
                     GameFlags.curFlag().stageFlags[GameFlags.curFlag().stageNum + 1] = true;
                     UIHub.ConsoleLogger.OutputLog("Next Stage Anchored!");
@@ -659,7 +657,7 @@ public class StageController : MonoBehaviour
         UIHub.SecureActor.ActivateSetting();
     }
 
-    private void DestroyHorrowGrok(int k)
+    private void DestroyHorrowGrok(int layer)
     {
         // Stage 0 never clears neighbouring layers.
         if(GameFlags.curFlag().stageNum == 0)
@@ -667,43 +665,43 @@ public class StageController : MonoBehaviour
             return;
         }
 
-        if (k >= 0 && k < UIHub.GridControllers.Length)
+        if (layer >= 0 && layer < UIHub.GridControllers.Length)
         {
             for (int i = 0; i < 14; i++)
             {
-                if (UIHub.GridControllers[k].blockClone[i] != null)
+                if (UIHub.GridControllers[layer].blockClone[i] != null)
                 {
-                    BlockSetting[] BlockSetting = new BlockSetting[4];
-                    int num = 0;
+                    BlockSetting[] lineBlocks = new BlockSetting[4];
+                    int blockCount = 0;
 
-                    // Non-block children are skipped so that num counts only real blocks. If a
-                    // line has more than 4 blocks, the BlockSetting array overflows.
-                    for (int j = 0; j < UIHub.GridControllers[k].blockClone[i].cloneLine.Length; j++)
+                    // Non-block children are skipped so that blockCount counts only real blocks.
+                    // If a line has more than 4 blocks, the lineBlocks array overflows.
+                    for (int j = 0; j < UIHub.GridControllers[layer].blockClone[i].cloneLine.Length; j++)
                     {
-                        if (UIHub.GridControllers[k].blockClone[i].cloneLine[j] != null && UIHub.GridControllers[k].blockClone[i].cloneLine[j].GetComponent<BlockSetting>() != null)
+                        if (UIHub.GridControllers[layer].blockClone[i].cloneLine[j] != null && UIHub.GridControllers[layer].blockClone[i].cloneLine[j].GetComponent<BlockSetting>() != null)
                         {
-                            BlockSetting[num] = UIHub.GridControllers[k].blockClone[i].cloneLine[j].GetComponent<BlockSetting>();
-                            num++;
+                            lineBlocks[blockCount] = UIHub.GridControllers[layer].blockClone[i].cloneLine[j].GetComponent<BlockSetting>();
+                            blockCount++;
                         }
                     }
 
-                    if (num == 2 && BlockSetting[0].startColor == BlockSetting[1].startColor)
+                    if (blockCount == 2 && lineBlocks[0].startColor == lineBlocks[1].startColor)
                     {
-                        DestroyDelay(BlockSetting[0].gameObject);
-                        DestroyDelay(BlockSetting[1].gameObject);
+                        DestroyDelay(lineBlocks[0].gameObject);
+                        DestroyDelay(lineBlocks[1].gameObject);
                     }
-                    else if (num == 3 && BlockSetting[0].startColor == BlockSetting[1].startColor && BlockSetting[0].startColor == BlockSetting[2].startColor)
+                    else if (blockCount == 3 && lineBlocks[0].startColor == lineBlocks[1].startColor && lineBlocks[0].startColor == lineBlocks[2].startColor)
                     {
-                        DestroyDelay(BlockSetting[0].gameObject);
-                        DestroyDelay(BlockSetting[1].gameObject);
-                        DestroyDelay(BlockSetting[2].gameObject);
+                        DestroyDelay(lineBlocks[0].gameObject);
+                        DestroyDelay(lineBlocks[1].gameObject);
+                        DestroyDelay(lineBlocks[2].gameObject);
                     }
-                    else if (num == 4 && BlockSetting[0].startColor == BlockSetting[1].startColor && BlockSetting[0].startColor == BlockSetting[2].startColor && BlockSetting[0].startColor == BlockSetting[3].startColor)
+                    else if (blockCount == 4 && lineBlocks[0].startColor == lineBlocks[1].startColor && lineBlocks[0].startColor == lineBlocks[2].startColor && lineBlocks[0].startColor == lineBlocks[3].startColor)
                     {
-                        DestroyDelay(BlockSetting[0].gameObject);
-                        DestroyDelay(BlockSetting[1].gameObject);
-                        DestroyDelay(BlockSetting[2].gameObject);
-                        DestroyDelay(BlockSetting[3].gameObject);
+                        DestroyDelay(lineBlocks[0].gameObject);
+                        DestroyDelay(lineBlocks[1].gameObject);
+                        DestroyDelay(lineBlocks[2].gameObject);
+                        DestroyDelay(lineBlocks[3].gameObject);
                     }
                 }
             }
