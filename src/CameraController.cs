@@ -29,10 +29,10 @@ public class CameraController : MonoBehaviour
         }
         oldAspect = aspect;
 
-        float baseAspect = (float)baseSize.y / baseSize.x;
+        float baseAspect = baseSize.y / baseSize.x;
 
 
-        float baseRelativeSize = (float)baseSize.y / pixelPerUnit;
+        float baseRelativeSize = baseSize.y / pixelPerUnit;
 
         // Screens wider than 16:9 keep 7.5, and taller ones scale it up, so a 2:1 screen gives 7.5
         // × 2/1.777 ≈ 8.44.
@@ -42,7 +42,7 @@ public class CameraController : MonoBehaviour
         }
         else
         {
-            float cameraRelativeWidth = (float)oldAspect / (float)baseAspect;
+            float cameraRelativeWidth = oldAspect / baseAspect;
             mCamera.orthographicSize = baseRelativeSize * cameraRelativeWidth;
         }
     }

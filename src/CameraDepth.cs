@@ -13,18 +13,18 @@ public class CameraDepth : MonoBehaviour
     {
         // シーンがロードされた時に再検索
         SceneManager.sceneLoaded += OnSceneLoaded;
-        CM();
+        BindMainCamera();
     }
 	void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
-       CM();
+       BindMainCamera();
     }
 	
 	/// <summary>
 	/// Rebinds the canvas to the camera tagged MainCamera; this throws if no object carries that
 	/// tag.
 	/// </summary>
-	void CM()
+	void BindMainCamera()
     {
         MainCamera = GameObject.FindGameObjectWithTag("MainCamera")
         .GetComponent<Camera>();

@@ -147,26 +147,26 @@ public class GameController : MonoBehaviour
 
     public void LoadMethod()
     {
-        gameFlags = ES3.Load($"GameFlags", gameFlags);
+        gameFlags = ES3.Load("GameFlags", gameFlags);
         PushText("LOADING");
     }
 
     public void SaveMethod()
     {
-        ES3.Save($"GameFlags", gameFlags);
+        ES3.Save("GameFlags", gameFlags);
         PushText("DATASAVE");
     }
 
-    void PushText(string m)
+    void PushText(string message)
     {
-        textObj.text = m;
+        textObj.text = message;
         textObj.gameObject.SetActive(true);
-        DOTweenTMPAnimator temp = new DOTweenTMPAnimator(textObj);
-        for (int i = 0; i < temp.textInfo.characterCount; i++)
+        DOTweenTMPAnimator textAnimator = new DOTweenTMPAnimator(textObj);
+        for (int i = 0; i < textAnimator.textInfo.characterCount; i++)
         {
-            if (i == temp.textInfo.characterCount - 1)
+            if (i == textAnimator.textInfo.characterCount - 1)
             {
-                temp.DORotateChar(i, Vector3.back * 360f, .6f, RotateMode.FastBeyond360).SetDelay(i * 0.1f)
+                textAnimator.DORotateChar(i, Vector3.back * 360f, .6f, RotateMode.FastBeyond360).SetDelay(i * 0.1f)
                 .OnComplete(() =>
                 {
                     DOVirtual.DelayedCall(.4f, () => { textObj.gameObject.SetActive(false); });
@@ -174,7 +174,7 @@ public class GameController : MonoBehaviour
             }
             else
             {
-                temp.DORotateChar(i, Vector3.back * 360f, .6f, RotateMode.FastBeyond360).SetDelay(i * 0.1f);
+                textAnimator.DORotateChar(i, Vector3.back * 360f, .6f, RotateMode.FastBeyond360).SetDelay(i * 0.1f);
             }
         }
     }

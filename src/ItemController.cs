@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -97,14 +96,14 @@ public class ItemController : MonoBehaviour
         UseFlagment(ItemType.Dee_EV);
     }
 
-    public void GetFlagment(ItemType ItemType)
+    public void GetFlagment(ItemType itemType)
     {
         // The bar holds at most 14 icons; a fragment picked up beyond that is lost.
         if (UIHub.ItemParent.childCount < 14)
         {
-            itemStorage.Add(ItemType);
-            Instantiate(this.UIHub.itemIcon, UIHub.ItemParent).GetComponent<Image>().sprite = UIHub.itemIconImage[(int)ItemType];
-            EVFlagment(ItemType);
+            itemStorage.Add(itemType);
+            Instantiate(UIHub.itemIcon, UIHub.ItemParent).GetComponent<Image>().sprite = UIHub.itemIconImage[(int)itemType];
+            EVFlagment(itemType);
             SetItemBtn();
         }
     }
@@ -114,22 +113,22 @@ public class ItemController : MonoBehaviour
     /// entry, while the six base entries stay in the list. The icon loop stops only after seven
     /// removals, so it can remove one icon more than the set.
     /// </summary>
-    public void EVFlagment(ItemType NItem) {
-        if (itemStorage.Contains(NItem) && itemStorage.Where(item => item == NItem).Count() % 6 == 0) {
-            for (int j = itemStorage.Where(item => item == NItem + 4).Count(); j < itemStorage.Where(item => item == NItem).Count() / 6; j++) {
+    public void EVFlagment(ItemType itemType) {
+        if (itemStorage.Contains(itemType) && itemStorage.Where(item => item == itemType).Count() % 6 == 0) {
+            for (int j = itemStorage.Where(item => item == itemType + 4).Count(); j < itemStorage.Where(item => item == itemType).Count() / 6; j++) {
                 int destroyCount = 0;
                 for (int i = 0; i < UIHub.ItemParent.childCount; i++) {
                     if (destroyCount > 6)
                         break;
                     if (UIHub.ItemParent.GetChild(i).gameObject.GetComponent<Image>().sprite ==
-                        UIHub.itemIconImage[(int)NItem]) {
+                        UIHub.itemIconImage[(int)itemType]) {
                         Destroy(UIHub.ItemParent.GetChild(i).gameObject);
                         destroyCount++;
                     }
                 }
 
-                itemStorage.Add(NItem + 4);
-                Instantiate(this.UIHub.itemIcon, UIHub.ItemParent).GetComponent<Image>().sprite = UIHub.itemIconImage[(int)NItem + 4];
+                itemStorage.Add(itemType + 4);
+                Instantiate(UIHub.itemIcon, UIHub.ItemParent).GetComponent<Image>().sprite = UIHub.itemIconImage[(int)itemType + 4];
             }
         }
     }
@@ -150,7 +149,7 @@ public class ItemController : MonoBehaviour
     {
         // Only the layer in focus is affected: every normal block shows its correct letter, while
         // J and Z blocks are left unchanged.
-        BlockCommon[] blockCommons = this.UIHub.GridControllers[GameFlags.curFlag().focusNum].BlockCommons;
+        BlockCommon[] blockCommons = UIHub.GridControllers[GameFlags.curFlag().focusNum].BlockCommons;
         for (int i = 0; i < blockCommons.Length; i++)
         {
             if (blockCommons[i] != null && blockCommons[i].BlockSetting != null && blockCommons[i].BlockCategory == BlockCategory.Normal)
@@ -260,10 +259,10 @@ public class ItemController : MonoBehaviour
         yield return new WaitUntil(()=>UIHub.GridControllers[GameFlags.curFlag().focusNum].setComplete == true);
         UIHub.TilePrefabs[GameFlags.curFlag().focusNum].SetActive(true);
 
-        var psysManagers = UIHub.GridParent.GetComponentsInChildren<JammerController>(true);
-        foreach (var psysManager  in psysManagers)
+        var jammers = UIHub.GridParent.GetComponentsInChildren<JammerController>(true);
+        foreach (var jammer in jammers)
         {
-            Destroy(psysManager.gameObject);
+            Destroy(jammer.gameObject);
         }
         
         UseFlagment(ItemType.Dee);
@@ -324,10 +323,10 @@ public class ItemController : MonoBehaviour
         // the upgrade button appears once six or more base fragments are held.
         for (int i = 0; i < 4; i++)
         {
-            if (itemStorage.Contains((ItemType) Enum.ToObject(typeof(ItemType), i)))
+            if (itemStorage.Contains((ItemType)i))
             {
                 UIHub.itemBtnCover[i].SetActive(true);
-                if (itemStorage.Where(item => item == (ItemType) Enum.ToObject(typeof(ItemType), i)).Count() >= 6)
+                if (itemStorage.Where(item => item == (ItemType)i).Count() >= 6)
                 {
                     UIHub.itemBtnObject[i+4].SetActive(true);
                     UIHub.itemBtn[i].sprite = UIHub.itemBtnImage[i];

@@ -125,7 +125,7 @@ public class JammerController : MonoBehaviour, IPointerClickHandler
         // uses BlockCommon.ID so OnDestroy can kill it.
         DOVirtual.DelayedCall(0.4f, delegate
         {
-            StageController.DestroyDelay(base.gameObject);
+            StageController.DestroyDelay(gameObject);
         }).SetId(BlockCommon.ID);
     }
 
@@ -255,9 +255,9 @@ public class JammerController : MonoBehaviour, IPointerClickHandler
                     time += 0.1f;
                     // Copies time into a local so each delayed call keeps the delay it was given,
                     // not the final total.
-                    var x = time;
+                    var delay = time;
                     var block = GridController.blockClone[i].cloneLine[BlockCommon.x].GetComponent<BlockSetting>();
-                    DOVirtual.DelayedCall(x, delegate
+                    DOVirtual.DelayedCall(delay, delegate
                     {
                         block.CrackDamage();
                     }, ignoreTimeScale: true);

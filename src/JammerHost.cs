@@ -37,10 +37,10 @@ public class JammerHost : MonoBehaviour
         var jammerController = UIHub.GridControllers[GameFlags.curFlag().focusNum].jammerClone[ri][rj].GetComponent<JammerController>();
         jammerController.StageController = StageController;
         jammerController.GridController = UIHub.GridControllers[GameFlags.curFlag().focusNum];
-        var b = jammerController.BlockCommon;
-        b.GridController = jammerController.GridController;
-        b.x = rj;
-        b.y = ri;
+        var blockCommon = jammerController.BlockCommon;
+        blockCommon.GridController = jammerController.GridController;
+        blockCommon.x = rj;
+        blockCommon.y = ri;
         // Column maps to x and row maps to negative y, so row 0 is at the top.
         jammerController.transform.localPosition = new Vector3(rj, 0f - ri, 0f);
         UIHub.ConsoleLogger.OutputLog(jammerController.jammerNum + " Appear.");
@@ -48,16 +48,16 @@ public class JammerHost : MonoBehaviour
 
     public void JammerTurn()
     {
-        var array = UIHub.GridControllers[GameFlags.curFlag().focusNum].GetComponentsInChildren<JammerController>();
-        for (int i = 0; i < array.Length; i++)
+        var jammers = UIHub.GridControllers[GameFlags.curFlag().focusNum].GetComponentsInChildren<JammerController>();
+        for (int i = 0; i < jammers.Length; i++)
         {
-            array[i].JammerActionRouter((int)array[i].jammerNum);
+            jammers[i].JammerActionRouter((int)jammers[i].jammerNum);
         }
     }
 
     void PlaceJammer(int fNum, bool seed = false)
     {
-        if (!(UIHub.GridControllers[GameFlags.curFlag().focusNum] != null))
+        if (UIHub.GridControllers[GameFlags.curFlag().focusNum] == null)
         {
             return;
         }
@@ -81,7 +81,7 @@ public class JammerHost : MonoBehaviour
             }
             else if (UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[ri].cloneLine[rj] != null && UIHub.GridControllers[GameFlags.curFlag().focusNum].jammerClone[ri][rj] == null && UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[ri].cloneLine[rj].GetComponent<BlockSetting>() == null)
             {
-                this.StageController.DestroyDelay(this.UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[ri].cloneLine[rj]);
+                StageController.DestroyDelay(UIHub.GridControllers[GameFlags.curFlag().focusNum].blockClone[ri].cloneLine[rj]);
                 JammerBase(ri, rj, fNum);
                 return;
             }

@@ -55,11 +55,11 @@ public class SecurePlay : MonoBehaviour
             {
                 if (SecureActor.onGrid.blockClone[i].cloneLine[x] != null)
                 {
-                    var bK = SecureActor.onGrid.blockClone[i].cloneLine[x].GetComponent<BlockSetting>();
-                    if (bK != null && bK.BlockCommon.BlockCategory == BlockCategory.Block)
+                    var block = SecureActor.onGrid.blockClone[i].cloneLine[x].GetComponent<BlockSetting>();
+                    if (block != null && block.BlockCommon.BlockCategory == BlockCategory.Block)
                     {
-                        blockList.Add(bK);
-                        ChangeNoise(bK, Noise.White, (j + 1) * 0.16f);
+                        blockList.Add(block);
+                        ChangeNoise(block, Noise.White, (j + 1) * 0.16f);
                         j++;
                     }
                 }
@@ -110,21 +110,21 @@ public class SecurePlay : MonoBehaviour
             int currentY = SecureActor.onBlocks[0].BlockCommon.y;
             // The width is the number of selected blocks, capped at 4 columns, starting at column
             // 0.
-            int currentX = Mathf.Clamp(SecureActor.onBlocks.Count, 0, 4);
+            int width = Mathf.Clamp(SecureActor.onBlocks.Count, 0, 4);
             yield return new WaitForSeconds(0.20f);
             // This covers up to two rows above the first selected block; on row 0 or 1 the range
             // is shorter or empty.
             for (int i = Mathf.Clamp(currentY - 2, 0, 13); i < currentY; i++)
             {
-                for (int j = 0; j < currentX; j++)
+                for (int j = 0; j < width; j++)
                 {
                     if (SecureActor.onGrid.blockClone[i].cloneLine[j] != null)
                     {
-                        var bK = SecureActor.onGrid.blockClone[i].cloneLine[j].GetComponent<BlockSetting>();
-                        if (bK != null && bK.BlockCommon.BlockCategory == BlockCategory.Block)
+                        var block = SecureActor.onGrid.blockClone[i].cloneLine[j].GetComponent<BlockSetting>();
+                        if (block != null && block.BlockCommon.BlockCategory == BlockCategory.Block)
                         {
-                            blockList.Add(bK);
-                            ChangeNoise(bK, Noise.Black, 0f);
+                            blockList.Add(block);
+                            ChangeNoise(block, Noise.Black, 0f);
                         }
                     }
                 }
@@ -153,18 +153,18 @@ public class SecurePlay : MonoBehaviour
     {
         var blockList = new List<BlockSetting>();
         int x = UnityEngine.Random.Range(0, 4);
-        Noise n = (Noise)System.Enum.ToObject(typeof(Noise), andrah % 2);
+        Noise n = (Noise)(andrah % 2);
         yield return new WaitForSeconds(0.20f);
         for (int i = 0; i < 14; i++)
         {
             if (SecureActor.onGrid.blockClone[i].cloneLine[x] != null)
             {
-                var bK = SecureActor.onGrid.blockClone[i].cloneLine[x].GetComponent<BlockSetting>();
-                if (bK != null && bK.BlockCommon.BlockCategory == BlockCategory.Block)
+                var block = SecureActor.onGrid.blockClone[i].cloneLine[x].GetComponent<BlockSetting>();
+                if (block != null && block.BlockCommon.BlockCategory == BlockCategory.Block)
                 {
-                    blockList.Add(bK);
+                    blockList.Add(block);
                     // The delay grows by row, so row 13 starts about 0.16 s after row 0.
-                    ChangeNoise(bK, n, i * 0.012f);
+                    ChangeNoise(block, n, i * 0.012f);
                 }
             }
         }

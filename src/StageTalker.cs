@@ -129,7 +129,7 @@ public class StageTalker : MonoBehaviour
         {
             // This assumes the first HookWard values map in order onto the indices of
             // stageTalkEvent.
-            HookWard hook = (HookWard)System.Enum.ToObject(typeof(HookWard), i);
+            HookWard hook = (HookWard)i;
             GameBase.talkHookDict[hook]
                 = new StageTalkEvent
                 {
@@ -165,7 +165,7 @@ public class StageTalker : MonoBehaviour
                                 }
                             )
                         );
-                    }); ;
+                    });
                 }
                 else
                 {
