@@ -55,10 +55,10 @@ public class EventActionRouter : MonoBehaviour
                 break;
             case "@mirror":
                 // Reads three digits as a face: 123 gives 1, 2 and 3.
-                int a = CurrentAct(TalkController.commandElements[i]).actInt / 100;
-                int e = (CurrentAct(TalkController.commandElements[i]).actInt % 100) / 10;
-                int o = (CurrentAct(TalkController.commandElements[i]).actInt % 100) % 10;
-                RefFacer.FaceChange(new Vector3Int(a, e, o));
+                int eye = CurrentAct(TalkController.commandElements[i]).actInt / 100;
+                int mouth = (CurrentAct(TalkController.commandElements[i]).actInt % 100) / 10;
+                int option = (CurrentAct(TalkController.commandElements[i]).actInt % 100) % 10;
+                RefFacer.FaceChange(new Vector3Int(eye, mouth, option));
                 break;
             case "@bgm":
                 if (CurrentAct(TalkController.commandElements[i]).actString == "stop")
@@ -116,9 +116,9 @@ public class EventActionRouter : MonoBehaviour
         string[] detail = element.commandDetail.Split(TalkController.bless);
         foreach (var item in detail)
         {
-            var temp = item.Split(TalkController.face);
-            act.actInt = Convert.ToInt32(temp[0]);
-            act.actString = temp[1];
+            var parts = item.Split(TalkController.face);
+            act.actInt = Convert.ToInt32(parts[0]);
+            act.actString = parts[1];
         }
         return act;
     }

@@ -115,7 +115,7 @@ public class FadeManager : MonoBehaviour
   /// <summary>
   /// Returns at once if a fade canvas still exists, so repeated calls cannot stack scene loads.
   /// </summary>
-  public static void FadeName(string n)
+  public static void FadeName(string sceneName)
   { //フェード処理
 
     if(!canvasCleared())
@@ -125,7 +125,7 @@ public class FadeManager : MonoBehaviour
 
     Init(Color.clear, 1000);
     FOMusic(0.2f);
-    DOTween.ToAlpha(() => fadeImage.color, color => fadeImage.color = color, 1.0f, 0.2f).SetId(ID).OnComplete(() => SceneManager.LoadScene(n));
+    DOTween.ToAlpha(() => fadeImage.color, color => fadeImage.color = color, 1.0f, 0.2f).SetId(ID).OnComplete(() => SceneManager.LoadScene(sceneName));
   }
 
 
@@ -135,11 +135,11 @@ public class FadeManager : MonoBehaviour
   public static void FOMusic(float fadeTime)
   {
     GameObject music = GameObject.FindGameObjectWithTag("Music");
-    AudioSource AudioSource = music.GetComponent<AudioSource>();
-    DOTween.To(()=> AudioSource.volume, num =>{
-      AudioSource.volume = num;
+    AudioSource audioSource = music.GetComponent<AudioSource>();
+    DOTween.To(()=> audioSource.volume, num =>{
+      audioSource.volume = num;
     }, 0.0f, fadeTime).SetId(ID).OnComplete(()=>{
-      AudioSource.Stop();
+      audioSource.Stop();
     });
   }
   /// <summary>
@@ -149,11 +149,11 @@ public class FadeManager : MonoBehaviour
   public static void FIMusic(float fadeTime)
   {
     GameObject music = GameObject.FindGameObjectWithTag("Music");
-    AudioSource AudioSource = music.GetComponent<AudioSource>();
-    DOTween.To(()=> AudioSource.volume, num =>{
-      AudioSource.volume = num;
+    AudioSource audioSource = music.GetComponent<AudioSource>();
+    DOTween.To(()=> audioSource.volume, num =>{
+      audioSource.volume = num;
     }, 1.0f, fadeTime).SetId(ID).OnStart(()=>{
-      AudioSource.Play();
+      audioSource.Play();
     });
   }
 

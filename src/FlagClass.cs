@@ -60,26 +60,26 @@ public class FlagClass
     /// Deep copy that fills in fixed-size arrays of 11, so an older, shorter save keeps its
     /// defaults at the end. A longer source array throws.
     /// </summary>
-    public FlagClass(FlagClass FlagClone)
+    public FlagClass(FlagClass source)
     {
-        timeStamp = FlagClone.timeStamp;
+        timeStamp = source.timeStamp;
         stageFlags = new bool[]{true, true, true, false, false, false, false, false, false, false, false};
         stageTalkLv = new int[11];
         //クローンの配列をstageFlags配列へクローンの配列の長さの分コピーする
-        Array.Copy(FlagClone.stageFlags, stageFlags, FlagClone.stageFlags.Length);
-        Array.Copy(FlagClone.stageTalkLv, stageTalkLv, FlagClone.stageTalkLv.Length);
-        waitEvent = new System.Collections.Generic.List<EventName>(FlagClone.waitEvent);
-        gottenFlag = new System.Collections.Generic.List<FlagmentInfo>(FlagClone.gottenFlag);
-        gottenTips = new System.Collections.Generic.List<TipsInfo>(FlagClone.gottenTips);
+        Array.Copy(source.stageFlags, stageFlags, source.stageFlags.Length);
+        Array.Copy(source.stageTalkLv, stageTalkLv, source.stageTalkLv.Length);
+        waitEvent = new System.Collections.Generic.List<EventName>(source.waitEvent);
+        gottenFlag = new System.Collections.Generic.List<FlagmentInfo>(source.gottenFlag);
+        gottenTips = new System.Collections.Generic.List<TipsInfo>(source.gottenTips);
 
-        frontStage = FlagClone.frontStage;
-        stageNum = FlagClone.stageNum;
-        focusNum = FlagClone.focusNum;
-        turnCount = FlagClone.turnCount;
-        score = FlagClone.score;
+        frontStage = source.frontStage;
+        stageNum = source.stageNum;
+        focusNum = source.focusNum;
+        turnCount = source.turnCount;
+        score = source.score;
 
-        mode = FlagClone.mode;
+        mode = source.mode;
 
-        jzFlagment = FlagClone.jzFlagment;
+        jzFlagment = source.jzFlagment;
     }
 }

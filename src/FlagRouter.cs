@@ -14,12 +14,12 @@ public class FlagRouter : MonoBehaviour
     /// </summary>
     public static int FrontStage()
     {
-        int j = 0;
+        int openCount = 0;
         for (int i = 0; i < GameFlags.curFlag().stageFlags.Length; i++)
         {
             if (StageActivater(i) == Terms.None && EventPassed(i) && NoEvent(i))
             {
-                j = j + 1;
+                openCount = openCount + 1;
             }
             else
             {
@@ -27,7 +27,7 @@ public class FlagRouter : MonoBehaviour
             }
         }
 
-        return j;
+        return openCount;
     }
 
     /// <summary>
@@ -43,11 +43,6 @@ public class FlagRouter : MonoBehaviour
             if (GameController.isSceneKnown(EventName.対話_あるいは示唆)
                 && !GameController.isSceneKnown(EventName.回想_イータとフェリカ))
             {
-                if (!GameFlags.curFlag().stageFlags[i] && !GetNecessary(i))
-                {
-                    return Terms.Both;
-                }
-
                 if (!GameFlags.curFlag().stageFlags[i] && !GetNecessary(i))
                 {
                     return Terms.Both;
@@ -103,17 +98,17 @@ public class FlagRouter : MonoBehaviour
         }
         else
         {
-            var c = true;
+            var hasAll = true;
             for (int i2 = 0; i2 < GameBase.StageInfo[i].necessary.Length; i2++)
             {
                 if (!GameFlags.curFlag().gottenFlag.Contains(GameBase.StageInfo[i].necessary[i2]))
                 {
-                    c = false;
+                    hasAll = false;
                     break;
                 }
             }
 
-            return c;
+            return hasAll;
         }
     }
 
@@ -122,20 +117,20 @@ public class FlagRouter : MonoBehaviour
     /// </summary>
     public static bool EventPassed(int i)
     {
-        var c = true;
+        var allPassed = true;
         if (GameBase.StageInfo[i].passed.Length != 0)
         {
             for (int i2 = 0; i2 < GameBase.StageInfo[i].passed.Length; i2++)
             {
                 if (!GameController.isSceneKnown(GameBase.StageInfo[i].passed[i2].eventName))
                 {
-                    c = false;
+                    allPassed = false;
                     break;
                 }
             }
         }
 
-        return c;
+        return allPassed;
     }
 
     /// <summary>

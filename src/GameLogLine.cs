@@ -18,8 +18,8 @@ public class GameLogLine
     }
 
     //初期化(コピー)
-    public GameLogLine(GameLogLine LineClone)
+    public GameLogLine(GameLogLine source)
     {
-        timeLine = LineClone.timeLine;
+        timeLine = source.timeLine;
     }
 }

@@ -15,8 +15,8 @@ public class QAScripter : MonoBehaviour
     public TextMeshProUGUI[] qText;
     public TextMeshProUGUI aText;
     ChatData[] chat = new ChatData[3];
-    private int[] randomed = new int[3];
-    private int[] prev = new int[3];
+    private int[] slotPhrases = new int[3];
+    private int[] slotChapters = new int[3];
 
     private void Awake()
     {
@@ -50,27 +50,27 @@ public class QAScripter : MonoBehaviour
     void ReadChatSeed(int i)
     {
         int rand = 0;
-        // Because randomed starts all zero, rand is rerolled until it differs from every stored
+        // Because slotPhrases starts all zero, rand is rerolled until it differs from every stored
         // value, so phrase 0 is never picked; if there are too few chapters this loops forever.
-        while (System.Array.IndexOf(randomed, rand) >= 0)
+        while (System.Array.IndexOf(slotPhrases, rand) >= 0)
         {
             rand = Random.Range(0, GameBase.TalkEvent.chatN.Length);
         }
-        randomed[i] = rand;
+        slotPhrases[i] = rand;
         chat[i] = new ChatData
         {
             chatElements = new List<TalkElements>(),
             chatText = qText[i],
             chatLv = 0
         };
-        int r;
+        int chapter;
         // Chapter 0 is never drawn, and a chapter is rerolled while any slot already holds it.
         do
         {
-            r = Random.Range(1, GameBase.TalkEvent.chatN.Length);
-        } while (prev.Contains(r));
-        prev[i] = r;
-        ReadChatDetail(r, randomed[i], Route.NA, chat[i].chatElements);
+            chapter = Random.Range(1, GameBase.TalkEvent.chatN.Length);
+        } while (slotChapters.Contains(chapter));
+        slotChapters[i] = chapter;
+        ReadChatDetail(chapter, slotPhrases[i], Route.NA, chat[i].chatElements);
     }
 
     public void ChatTalk(int i)
@@ -80,7 +80,6 @@ public class QAScripter : MonoBehaviour
         serifWindow.SetActive(true);
         TalkController.SSTalk.n = chat[i].chatElements[chat[i].chatLv].ownerName;
         TalkController.TalkSounds.printSoundEffect = chat[i].chatElements[chat[i].chatLv].ownerVoice;
-        TalkController.SSTalk.n = chat[i].chatElements[chat[i].chatLv].ownerName;
         TalkController.SSTalk.iconSprite = chat[i].chatElements[chat[i].chatLv].ownerIcon;
         TalkController.SSTalk.serif = chat[i].chatElements[chat[i].chatLv].serifs;
         TalkController.enumerator = ChatSeed(i);
@@ -113,11 +112,11 @@ public class QAScripter : MonoBehaviour
         chatList.Clear();
         // Each section is a question, then the speaker separator, then lines split by breath; each
         // line is a face index and the text.
-        string[] path = GameBase.TalkEvent.chatN[chapter].text.Split(TalkController.separator, System.StringSplitOptions.None);
-        for (int s = 0; s < path.Length; s++)
+        string[] sections = GameBase.TalkEvent.chatN[chapter].text.Split(TalkController.separator, System.StringSplitOptions.None);
+        for (int s = 0; s < sections.Length; s++)
         {
             var talkElement = new TalkElements();
-            string[] scriptOnePhrase = path[s].Split(TalkController.speaker, System.StringSplitOptions.None);
+            string[] scriptOnePhrase = sections[s].Split(TalkController.speaker, System.StringSplitOptions.None);
             CharaFile chara = GameBase.charaDict["ディー"];
             talkElement.question = scriptOnePhrase[0];
             talkElement.ownerName = chara.displayName;

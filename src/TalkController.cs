@@ -90,17 +90,16 @@ public class TalkController : MonoBehaviour
             eventUIs[i].SetActive(true);
         }
     }
-    public void Talk(int a)//会話を進める
+    public void Talk(int commandIndex)//会話を進める
     {
         // Nothing starts while a skip is in progress.
         if(!skippable)
         {
-            TalkElements elements = CurrentSerif(commandElements[a]);
+            TalkElements elements = CurrentSerif(commandElements[commandIndex]);
             SSTalk.n = elements.ownerName;
             TalkSounds.printSoundEffect = elements.ownerVoice;
             // The name plate is hidden when the speaker's display name is "ジズ".
             SSTalk.Name.gameObject.SetActive(elements.ownerName != "ジズ");
-            SSTalk.n = elements.ownerName;
             SSTalk.iconSprite = elements.ownerIcon;
             SSTalk.serif = elements.serifs;
             enumerator = SSTalk.ShowScript();
@@ -108,9 +107,9 @@ public class TalkController : MonoBehaviour
         }
     }
 
-    public void StageTalk(int a)
+    public void StageTalk(int commandIndex)
     {
-        Talk(a);
+        Talk(commandIndex);
     }
     /// <summary>
     /// Hides the tutorial cover while the talk plays, then puts it back and collapses the highlight
@@ -166,7 +165,7 @@ public class TalkController : MonoBehaviour
         else
         {
             // The taps entry at index orderNum is the next one after this taps.
-            Taps ntaps = SubUIHub.TutorialPlayer.taps[taps.orderNum];
+            Taps nextTaps = SubUIHub.TutorialPlayer.taps[taps.orderNum];
             if (taps.tapBtn == null)
             {
                 window.DOLocalMove(taps.windowPos, 0.5f)
@@ -176,19 +175,19 @@ public class TalkController : MonoBehaviour
                         window.DOSizeDelta(taps.windowSize, 0.5f);
                     });
                 yield return new WaitForSeconds(1f + taps.wait);
-                ntaps.pass = true;
-                yield return TalkSet(ntaps, talkWindow);
+                nextTaps.pass = true;
+                yield return TalkSet(nextTaps, talkWindow);
                 SubUIHub.tutorialCover.SetActive(true);
                 // Starts at 20x20 instead of zero, so the move to the next position shows a small
                 // window.
                 window.sizeDelta = new Vector3(20, 20, 0);
-                window.DOLocalMove(ntaps.windowPos, 0.5f)
+                window.DOLocalMove(nextTaps.windowPos, 0.5f)
                     .SetId(ID)
                     .OnComplete(() =>
                     {
-                        window.DOSizeDelta(ntaps.windowSize, 0.5f);
+                        window.DOSizeDelta(nextTaps.windowSize, 0.5f);
                     });
-                yield return new WaitForSeconds(1f + ntaps.wait);
+                yield return new WaitForSeconds(1f + nextTaps.wait);
             }
             else
             {
@@ -390,29 +389,29 @@ public class TalkController : MonoBehaviour
         SceneInfo chapter = null
     )
     {
-        string[] allLines = new string[0];
+        string[] blocks = new string[0];
         if (mode == SceneType.Event)
         {
             // Event mode needs a chapter; the default null would throw here.
-            allLines = chapter.detail.text.Split(separator, StringSplitOptions.None);
+            blocks = chapter.detail.text.Split(separator, StringSplitOptions.None);
         }
         else if (mode == SceneType.Stage)
         {
-            allLines = GameBase.StageInfo[GameFlags.curFlag().stageNum]
+            blocks = GameBase.StageInfo[GameFlags.curFlag().stageNum]
                 .stageTalk.fileSet[0].text.Split(separator, StringSplitOptions.None);
         }
         else if (mode == SceneType.Chat)
         {
-            allLines = GameBase.TalkEvent.chatN[0]
+            blocks = GameBase.TalkEvent.chatN[0]
                 .text.Split(separator, StringSplitOptions.None);
         }
         // A block must contain the speaker marker, or tags[1] is out of range.
-        for (int i = 0; i < allLines.Length; i++)
+        for (int i = 0; i < blocks.Length; i++)
         {
             CommandElements elements = new CommandElements();
             
             currentLength++;
-            string[] tags = allLines[i].Split(speaker, StringSplitOptions.None);
+            string[] tags = blocks[i].Split(speaker, StringSplitOptions.None);
             elements.commandTag = tags[0];
             elements.commandDetail = tags[1];
             commandElements.Add(elements);
@@ -433,11 +432,11 @@ public class TalkController : MonoBehaviour
         {
             // Each line is "face index, marker, text"; the index must parse as an integer within
             // chara.face.
-            string[] faces = serifs[i].Split(face, StringSplitOptions.None);
+            string[] parts = serifs[i].Split(face, StringSplitOptions.None);
             DialogueLine serif = new DialogueLine
             {
-                serifText = faces[1],
-                face = chara.face[Convert.ToInt32(faces[0])]
+                serifText = parts[1],
+                face = chara.face[Convert.ToInt32(parts[0])]
             };
             serifsList.Add(serif);
         }

@@ -32,7 +32,7 @@ namespace RedBlueGames.Tools.TextTyper
         private void Awake()
         {
             PlayerInput = FindAnyObjectByType<UnityEngine.InputSystem.PlayerInput>();
-            this.TalkController = FindFirstObjectByType<TalkController>();
+            TalkController = FindFirstObjectByType<TalkController>();
         }
         private void OnDestroy()
         {
@@ -76,11 +76,11 @@ namespace RedBlueGames.Tools.TextTyper
             {
                 while(dialogueLines.Count != 0)
                 {
-                    DialogueLine ListNumber = dialogueLines.GetAndRemove(0);
+                    DialogueLine dialogueLine = dialogueLines.GetAndRemove(0);
 
-                    string line = ListNumber.serifText;
+                    string line = dialogueLine.serifText;
 
-                    FaceChange(ListNumber.face);
+                    FaceChange(dialogueLine.face);
 
                     // The line is logged as "name:\nline" before typing starts, so a skipped line
                     // is still recorded.
