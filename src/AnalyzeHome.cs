@@ -172,16 +172,16 @@ public class AnalyzeHome : MonoBehaviour
     {
         if (HomeController.MessageWindow.messageOn) return;
 
-        int num = 0;
+        int shownCount = 0;
         for(int i = 0; i < listObjScripts.Length; i++)
         {
             // Each branch counts the rows left visible so the scroll range fits only those rows.
-            if(flagType == 0) { listObjScripts[i].gameObject.SetActive(true); num ++; }
-            else if (flagType == -1) { listObjScripts[i].gameObject.SetActive(!GameFlags.curFlag().gottenFlag.Contains(listObjScripts[i].info)); if(!GameFlags.curFlag().gottenFlag.Contains(listObjScripts[i].info)) num ++; }
-            else { listObjScripts[i].gameObject.SetActive((int)listObjScripts[i].info.flagType == flagType); if((int)listObjScripts[i].info.flagType == flagType) num ++; }
+            if(flagType == 0) { listObjScripts[i].gameObject.SetActive(true); shownCount ++; }
+            else if (flagType == -1) { listObjScripts[i].gameObject.SetActive(!GameFlags.curFlag().gottenFlag.Contains(listObjScripts[i].info)); if(!GameFlags.curFlag().gottenFlag.Contains(listObjScripts[i].info)) shownCount ++; }
+            else { listObjScripts[i].gameObject.SetActive((int)listObjScripts[i].info.flagType == flagType); if((int)listObjScripts[i].info.flagType == flagType) shownCount ++; }
         }
         // The floor at zero keeps a short filtered list from giving a negative page count.
-        analyzeScroll.MaxPage = Mathf.Max(0, num - 6);
+        analyzeScroll.MaxPage = Mathf.Max(0, shownCount - 6);
     }
 
     public void ConfirmSpend()

@@ -91,12 +91,12 @@ public class HomeController : MonoBehaviour
                     if (AnalyzeHome.listObjScripts.Length != GameFlags.curFlag().gottenFlag.Count) badge[1].SetActive(true);
                     if (GameFlags.curFlag().frontStage < FlagRouter.FrontStage() - 1) badge[2].SetActive(true);
                 }
-                currentMenu = (HomeMenu)System.Enum.ToObject(typeof(HomeMenu), open);
+                currentMenu = (HomeMenu)open;
                 menuBases[i].SetActive(true);
             }
             else menuBases[i].SetActive(false);
         }
-        var menu = (HomeMenu)System.Enum.ToObject(typeof(HomeMenu), open);
+        var menu = (HomeMenu)open;
         homeTitle.gameObject.SetActive(true);
         homeTitle.text = menu.ToString();
         homeDetail.text = detailString[open];
@@ -106,13 +106,13 @@ public class HomeController : MonoBehaviour
     {
         // Stage 10 (button index 9) is shown only when it is fully unlocked; otherwise it is
         // hidden and the scroll stops one page earlier.
-        bool unconvention = FlagRouter.StageActivater(10) == Terms.NextEvent && FlagRouter.EventPassed(10) && FlagRouter.NoEvent(10);
-        selectStageBtns[9].gameObject.SetActive(unconvention);
+        bool stage10Open = FlagRouter.StageActivater(10) == Terms.NextEvent && FlagRouter.EventPassed(10) && FlagRouter.NoEvent(10);
+        selectStageBtns[9].gameObject.SetActive(stage10Open);
         
-        if (unconvention) SnapScrollView.MaxPage = 10;
+        if (stage10Open) SnapScrollView.MaxPage = 10;
         else SnapScrollView.MaxPage = 9;
 
-        int flaggedNum = 0;
+        int playableCount = 0;
         for (int i = 0; i < selectStageBtns.Length; i++)
         {
             // Button i stands for stage i + 1, because stage numbers start at 1.
@@ -121,11 +121,11 @@ public class HomeController : MonoBehaviour
                 && FlagRouter.NoEvent(i + 1);
             selectStageBtns[i].interactable = activate;
 
-            if (activate) flaggedNum++;
+            if (activate) playableCount++;
         }
         // The scroll goes to the last stage that can be played; with 4 playable stages it lands on
         // page 3. With none, it gets -1.
-        SnapScrollView.SetSlot(flaggedNum - 1, false);
+        SnapScrollView.SetSlot(playableCount - 1, false);
         ScrollAnchor();
     }
 
@@ -206,36 +206,36 @@ public class HomeController : MonoBehaviour
         }
 
         // Pages start at 0 and stage indexes start at 1, so page 0 shows stage 1.
-        int i = SnapScrollView.page + 1;
+        int stage = SnapScrollView.page + 1;
         
-        selectPoint[0].text = "アンカー" + GameBase.StageInfo[i].stageOrder.ToString("00")
-            + ":" + GameBase.StageInfo[i].stageName;
+        selectPoint[0].text = "アンカー" + GameBase.StageInfo[stage].stageOrder.ToString("00")
+            + ":" + GameBase.StageInfo[stage].stageName;
 
-        selectPoint[1].text = "かつどうげんかい：" + GameBase.StageInfo[i].turnLimit.ToString("00");
+        selectPoint[1].text = "かつどうげんかい：" + GameBase.StageInfo[stage].turnLimit.ToString("00");
 
-        SetStatus(FlagRouter.StageActivater(i) == Terms.NextEvent || FlagRouter.StageActivater(i) == Terms.Analyze,
+        SetStatus(FlagRouter.StageActivater(stage) == Terms.NextEvent || FlagRouter.StageActivater(stage) == Terms.Analyze,
             "アンカー", selectPoint[2]);
 
-        SetStatus(FlagRouter.StageActivater(i) == Terms.NextEvent || FlagRouter.StageActivater(i) == Terms.Anchor,
+        SetStatus(FlagRouter.StageActivater(stage) == Terms.NextEvent || FlagRouter.StageActivater(stage) == Terms.Anchor,
             "かいせき", selectPoint[3]);
 
-        SetStatus(FlagRouter.EventPassed(i) && FlagRouter.NoEvent(i),
+        SetStatus(FlagRouter.EventPassed(stage) && FlagRouter.NoEvent(stage),
             "イベント", selectPoint[4]);
 
-        selectPoint[5].text = "ターンきろく：" + GameFlags.sideFlags.topTurn[i].ToString("0");
-        selectPoint[6].text = "スコアきろく：" + GameFlags.sideFlags.topScore[i].ToString("0");
+        selectPoint[5].text = "ターンきろく：" + GameFlags.sideFlags.topTurn[stage].ToString("0");
+        selectPoint[6].text = "スコアきろく：" + GameFlags.sideFlags.topScore[stage].ToString("0");
 
     }
 
     public void GoStage(int stageNum)
     {
         GameFlags.curFlag().stageNum = stageNum;
-        var menu = GameBase.StageInfo[stageNum].kickOff;
+        var kickOff = GameBase.StageInfo[stageNum].kickOff;
         // The kick-off event is played before the stage only the first time; once its scene is
         // known, the stage loads directly.
-        if (menu != null && !GameController.isSceneKnown(menu.eventName))
+        if (kickOff != null && !GameController.isSceneKnown(kickOff.eventName))
         {
-            GameController.WaitEventList(menu.eventName);
+            GameController.WaitEventList(kickOff.eventName);
             GoEvent();
         }
         else FadeManager.FadeName("Stage");

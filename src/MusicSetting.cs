@@ -31,7 +31,7 @@ public class MusicSetting : MonoBehaviour
 		//別のインスタンスが存在する場合
 		if(this != instance)
 		{
-			Destroy(this.gameObject);
+			Destroy(gameObject);
 			return;
 		}
 		DontDestroyOnLoad(gameObject); //シーン切り替え時に削除しない
@@ -82,18 +82,18 @@ public class MusicSetting : MonoBehaviour
 	/// </summary>
 	public static void SetMusic(BGMName MusicName)
 	{
-		var Musics = GameBase.IroiroEvent.Musics.Where(o =>
+		var musics = GameBase.IroiroEvent.Musics.Where(o =>
 		{
 			return o.musicTitle == MusicName;
 		});
-		AudioClip mu = Musics.ToArray()[0].MusicFile;
-		if(AudioSource.clip != mu)
+		AudioClip clip = musics.ToArray()[0].MusicFile;
+		if(AudioSource.clip != clip)
 		{
 			if(AudioSource.isPlaying)
 			{
 				AudioSource.Stop();
 			}
-			AudioSource.clip = mu;
+			AudioSource.clip = clip;
 			DOVirtual.DelayedCall(1.0f, new TweenCallback(() =>
 			{
 				FadeManager.FIMusic(0.2f);
@@ -113,16 +113,16 @@ public class MusicSetting : MonoBehaviour
 	/// </summary>
 	public static void PlayMusic(BGMName MusicName)
 	{
-		var Musics = GameBase.IroiroEvent.Musics.Where(o =>
+		var musics = GameBase.IroiroEvent.Musics.Where(o =>
 		{
 			return o.musicTitle == MusicName;
 		});
-		AudioClip mu = Musics.ToArray()[0].MusicFile;
+		AudioClip clip = musics.ToArray()[0].MusicFile;
 
-		if(AudioSource.clip != mu)
+		if(AudioSource.clip != clip)
 		{
 			StopMusic();
-			AudioSource.clip = mu;
+			AudioSource.clip = clip;
 		}
 		
 		if(AudioSource.volume != 1.0f)

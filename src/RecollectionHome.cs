@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
@@ -25,7 +24,7 @@ public class RecollectionHome : MonoBehaviour
     public TextMeshProUGUI detailText;
     public TextMeshProUGUI headerText;
     public int curPos;
-    List<EventName> lineRavel = new List<EventName>();
+    List<EventName> lineEvents = new List<EventName>();
 
     public void CutBranch()
     {
@@ -57,44 +56,44 @@ public class RecollectionHome : MonoBehaviour
         {
             if (kv.Key > EventName.Awake)
             {
-                lineRavel.Add(kv.Key);
+                lineEvents.Add(kv.Key);
             }
         }
         // Commit numbers count down from this total: one slot per scene on the current line plus
         // one per other timeline. For example, 3 timelines and 5 scenes give 7.
-        int currentCommit = GameFlags.flags.Count - 1 + lineRavel.Count;
+        int currentCommit = GameFlags.flags.Count - 1 + lineEvents.Count;
         recSnapScroll.MaxPage = currentCommit;
         // Marks timelines other than the current one that already have an entry, so each gets
         // exactly one commit, placed at the latest shared scene found first.
-        var collecEvent = new bool[GameFlags.flags.Count];
+        var lineHasCommit = new bool[GameFlags.flags.Count];
         // Walks scenes newest first, so the first created object holds the highest commit number.
-        for (int i = lineRavel.Count - 1; i >= 0; i--)
+        for (int i = lineEvents.Count - 1; i >= 0; i--)
         {
-            var keyEvent = lineRavel[i];
+            var keyEvent = lineEvents[i];
             for (int j = 0; j < GameFlags.flags.Count; j++)
             {
                 if (GameFlags.flags[j].timeLine.ContainsKey(keyEvent))
                 {
-                    GameObject temp;
+                    GameObject commitObj;
                     if (j == GameFlags.curLine)
                     {
-                        temp = Instantiate(commitPrefabs[1], recParent);
-                        LocalMethod();
+                        commitObj = Instantiate(commitPrefabs[1], recParent);
+                        AddCommit();
                     }
                     else
                     {
-                        if (collecEvent[j])
+                        if (lineHasCommit[j])
                         {
                             continue;
                         }
-                        temp = Instantiate(commitPrefabs[2], recParent);
-                        LocalMethod();
-                        collecEvent[j] = true;
+                        commitObj = Instantiate(commitPrefabs[2], recParent);
+                        AddCommit();
+                        lineHasCommit[j] = true;
                     }
 
-                    void LocalMethod()
+                    void AddCommit()
                     {
-                        RecollectionObj tempScript = temp.AddComponent<RecollectionObj>();
+                        RecollectionObj tempScript = commitObj.AddComponent<RecollectionObj>();
                         tempScript.lineNum = j;
                         tempScript.RecollectionHome = this;
                         tempScript.eveName = keyEvent;
@@ -103,7 +102,7 @@ public class RecollectionHome : MonoBehaviour
                         recObjList.Add(tempScript);
                         currentCommit--;
                         // The newest scene is selected at start without playing the sound effect.
-                        if (i == lineRavel.Count - 1)
+                        if (i == lineEvents.Count - 1)
                         {
                             tempScript.SetCommitBtn(false);
                         }
@@ -143,7 +142,7 @@ public class RecollectionHome : MonoBehaviour
             var eventFlag = GameFlags.flags[nextLine].timeLine[toEvent];
             // The newest scene on the current line is labelled as the base point, and earlier ones
             // as coordinates.
-            if (toEvent == lineRavel.Last())
+            if (toEvent == lineEvents.Last())
             {
                 detailText.text = "基準点" + nextLine.ToString("0") + "：" + eveName.ToString().Replace("_", "/") + "\nスコア：" + eventFlag.score.ToString("0");
             }
@@ -156,15 +155,15 @@ public class RecollectionHome : MonoBehaviour
         {
             // For another timeline, its latest scene after Awake by timeStamp is shown as the
             // junction.
-            List<EventName> tempKeyCont = new List<EventName>();
+            List<EventName> otherLineEvents = new List<EventName>();
             foreach (var kv in GameFlags.flags[nextLine].timeLine.OrderBy(x => x.Value.timeStamp))
             {
                 if (kv.Key > EventName.Awake)
                 {
-                    tempKeyCont.Add(kv.Key);
+                    otherLineEvents.Add(kv.Key);
                 }
             }
-            detailText.text = "接点" + nextLine.ToString("0") + "：" + tempKeyCont.Last().ToString().Replace("_", "/") + "\nスコア：" + GameFlags.flags[nextLine].timeLine[tempKeyCont.Last()].score.ToString("0");
+            detailText.text = "接点" + nextLine.ToString("0") + "：" + otherLineEvents.Last().ToString().Replace("_", "/") + "\nスコア：" + GameFlags.flags[nextLine].timeLine[otherLineEvents.Last()].score.ToString("0");
         }
 
         if (currentClone == null)
@@ -197,8 +196,7 @@ public class RecollectionHome : MonoBehaviour
         if (nextLine != GameFlags.curLine)
         {
             GameFlags.curLine = nextLine;
-            var o = GameFlags.flags[GameFlags.curLine].timeLine.Last();
-            GameFlags.frontLine = o.Key;
+            GameFlags.frontLine = GameFlags.flags[GameFlags.curLine].timeLine.Last().Key;
             FadeManager.FadeName("Home");
         }
         else
@@ -214,9 +212,9 @@ public class RecollectionHome : MonoBehaviour
                 detailText.text = "この座標には戻れません";
                 return;
             }
-            var temp = GameBase.TalkEvent.routeN.First(x => x.eventName == toEvent - 1);
+            var prevRoute = GameBase.TalkEvent.routeN.First(x => x.eventName == toEvent - 1);
             //行けないシーンなら -> 停止
-            if (temp.moveType == MoveType.Stage)
+            if (prevRoute.moveType == MoveType.Stage)
             {
                 detailText.text = "この座標には戻れません";
                 return;
@@ -227,10 +225,10 @@ public class RecollectionHome : MonoBehaviour
             GameFlags.flags.Add(newkey, newLine(toEvent));
             GameFlags.curLine = newkey;
             GameFlags.frontLine = toEvent - 1;
-            if (temp.nextEvent != EventName.None && !GameController.isSceneKnown(temp.nextEvent))
+            if (prevRoute.nextEvent != EventName.None && !GameController.isSceneKnown(prevRoute.nextEvent))
             {
-                GameController.WaitEventList(temp.nextEvent);
-                FadeManager.FadeName(temp.moveType.ToString());
+                GameController.WaitEventList(prevRoute.nextEvent);
+                FadeManager.FadeName(prevRoute.moveType.ToString());
                 return;
             }
             FadeManager.FadeName("Home");
@@ -239,17 +237,17 @@ public class RecollectionHome : MonoBehaviour
 
     GameLogLine newLine(EventName eve)
     {
-        GameLogLine nextLine = new GameLogLine(GameFlags.flags[GameFlags.curLine]);
+        GameLogLine forkedLine = new GameLogLine(GameFlags.flags[GameFlags.curLine]);
 
-        nextLine.timeLine = nextLine.timeLine.ToDictionary(entry => entry.Key, entry => entry.Value);
+        forkedLine.timeLine = forkedLine.timeLine.ToDictionary(entry => entry.Key, entry => entry.Value);
         // Removes keys from the timeline's latest event down to the target event, which drops the
         // target and every later event by enum value.
-        for (int i = (int)nextLine.timeLine.Keys.Max(); i >= (int)eve; i--)
+        for (int i = (int)forkedLine.timeLine.Keys.Max(); i >= (int)eve; i--)
         {
-            EventName key = (EventName)Enum.ToObject(typeof(EventName), i);
-            nextLine.timeLine.Remove(key);
+            EventName key = (EventName)i;
+            forkedLine.timeLine.Remove(key);
         }
-        return nextLine;
+        return forkedLine;
     }
 
     bool lockedReturn(EventName toEvent)
@@ -277,8 +275,7 @@ public class RecollectionObj : MonoBehaviour
         // is.
         if(GetComponentInChildren<TextMeshProUGUI>() != null && !GetComponentInChildren<TextMeshProUGUI>().gameObject.name.Contains("current"))
         {
-            string temp = eveName.ToString("g").Replace("_", "/");
-            GetComponentInChildren<TextMeshProUGUI>().text = temp;
+            GetComponentInChildren<TextMeshProUGUI>().text = eveName.ToString("g").Replace("_", "/");
         }
     }
 

@@ -27,8 +27,7 @@ public class TipsHome : MonoBehaviour
     {
         for (int i = 0; i < GameFlags.curFlag().gottenTips.Count; i++)
         {
-            var temp = GameFlags.curFlag().gottenTips[i];
-            SetOneTip(i, temp);
+            SetOneTip(i, GameFlags.curFlag().gottenTips[i]);
         }
         // SetOneTip already raised MaxPage once per tip, so this line replaces that count with the
         // tip count minus 7.
@@ -37,11 +36,11 @@ public class TipsHome : MonoBehaviour
 
     public void SetOneTip(int num, TipsInfo info)
     {
-        TipsObj temp = Instantiate(listObj, listParent).GetComponent<TipsObj>();
-        listObjScripts.Add(temp);
-        temp.tipsNum = num;
-        temp.info = info;
-        temp.TipsHome = this;
+        TipsObj tipObj = Instantiate(listObj, listParent).GetComponent<TipsObj>();
+        listObjScripts.Add(tipObj);
+        tipObj.tipsNum = num;
+        tipObj.info = info;
+        tipObj.TipsHome = this;
         tipsScroll.MaxPage++;
     }
 
@@ -77,10 +76,10 @@ public class TipsHome : MonoBehaviour
     public void OpenDetail(int i)
     {
         currentTips = i;
-        var temp = GameFlags.curFlag().gottenTips[i];
-        tipsName.text = $"{temp.dispName}";
-        tipsText.text = temp.tipsText;
-        tipsImage.sprite = temp.tipsImage;
+        var tip = GameFlags.curFlag().gottenTips[i];
+        tipsName.text = $"{tip.dispName}";
+        tipsText.text = tip.tipsText;
+        tipsImage.sprite = tip.tipsImage;
         TipsMenuSet(1);
         if (HomeController != null)
         {
@@ -142,7 +141,7 @@ public class TipsObj : MonoBehaviour
     {
         // The entry hides itself unless its tip is among the tips gotten in the current flags.
         nameText.text = $"{info.dispName}";
-        btn.onClick.AddListener(() => this.TipsHome.OpenDetail(tipsNum));
-        this.gameObject.SetActive(GameFlags.curFlag().gottenTips.Contains(info));
+        btn.onClick.AddListener(() => TipsHome.OpenDetail(tipsNum));
+        gameObject.SetActive(GameFlags.curFlag().gottenTips.Contains(info));
     }
 }

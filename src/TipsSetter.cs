@@ -16,7 +16,7 @@ public class TipsSetter : MonoBehaviour
     static TipsHome TipsHome;
 
     void Start(){
-        parent = transform.GetChild(0).GetComponent<Transform>();
+        parent = transform.GetChild(0);
         detailObj = transform.GetChild(1).gameObject;
         tipsName = detailObj.transform.GetChild(1).GetComponent<TextMeshProUGUI>();
         tipsText = detailObj.transform.GetChild(2).GetComponent<TextMeshProUGUI>();

@@ -41,10 +41,10 @@ namespace SnapScroll {
 		public event Action OnPageChanged;
 
 		/// <summary>
-		/// Signed step that each direction method sets and Scroool reads. Half a page either way is
-		/// exactly Scroool's threshold for turning one page.
+		/// Signed step that each direction method sets and StepPage reads. Half a page either way is
+		/// exactly StepPage's threshold for turning one page.
 		/// </summary>
-		float c;
+		float scrollDelta;
 
 		/// <summary>
 		/// The tween is a plain serializable object, so it only advances while this component steps
@@ -76,86 +76,85 @@ namespace SnapScroll {
 		}
 
 		/// <summary>
-		/// Pages run from 0 to maxPage - 1. From the last page, page is set to -1 so that Scroool's
+		/// Pages run from 0 to maxPage - 1. From the last page, page is set to -1 so that StepPage's
 		/// one-page step lands on 0.
 		/// </summary>
 		public void Right()
 		{
-			c = pageSize / 2;
+			scrollDelta = pageSize / 2;
 			if( page >= maxPage - 1 ) {
 				page = -1;
-                Scroool();
+                StepPage();
                 RefreshPage();
 				return;
 			}
 
-            Scroool();
+            StepPage();
             RefreshPage();
         }
 
 		public void Left()
 		{
-			c = -pageSize / 2;
-			// From page 0, page is set to MaxPage so that Scroool's step back lands on MaxPage -
+			scrollDelta = -pageSize / 2;
+			// From page 0, page is set to MaxPage so that StepPage's step back lands on MaxPage -
 			// 1. With MaxPage 0 it stays at 0.
 			if( page <= 0 ) {
                 page = MaxPage;
-                Scroool();
+                StepPage();
                 RefreshPage();
 				return;
 			}
 
-            Scroool();
+            StepPage();
             RefreshPage();
         }
 
 		public void Down()
 		{
-			c = pageSize / 2;
+			scrollDelta = pageSize / 2;
 			if( page >= maxPage - 1 ) {
                 page = -1;
-                Scroool();
-                UpRef();
+                StepPage();
+                RefreshPageVertical();
                 return;
 			}
 
-            Scroool();
-            UpRef();
+            StepPage();
+            RefreshPageVertical();
         }
 
 		public void Up()
 		{
-			c = -pageSize / 2;
+			scrollDelta = -pageSize / 2;
 			if( page <= 0 ) {
                 page = MaxPage;
-                Scroool();
-                UpRef();
+                StepPage();
+                RefreshPageVertical();
                 return;
 			}
 
-            Scroool();
-            UpRef();
+            StepPage();
+            RefreshPageVertical();
         }
 
 		/// <summary>
 		/// Takes page as given, with no wrap or range check, and animates to it.
 		/// </summary>
-		public void SetSlot( int num, bool isHorizonal = true ) {
+		public void SetSlot( int num, bool isHorizontal = true ) {
 			page = num;
-			if (isHorizonal)
+			if (isHorizontal)
 				RefreshPage();
 			else
-				UpRef();
+				RefreshPageVertical();
 		}
 
-        void Scroool() {
-			float d = c;
-			float distance = Mathf.Abs(d);
+        void StepPage() {
+			float distance = Mathf.Abs(scrollDelta);
 			bool isToNext = false;
 			bool isToRight = false;
 			if (distance >= pageSize / 2) {
 				isToNext = true;
-				isToRight = d >= 0;
+				isToRight = scrollDelta >= 0;
 			}
 
 			if (isToNext) {
@@ -187,7 +186,7 @@ namespace SnapScroll {
         /// <summary>
         /// Vertical form: y = pageSize * page, and only y changes.
         /// </summary>
-        private void UpRef(bool isPlayAnimation = true)
+        private void RefreshPageVertical(bool isPlayAnimation = true)
         {
             var contentAnchoredPos = content.anchoredPosition;
             contentAnchoredPos.y = pageSize * page;

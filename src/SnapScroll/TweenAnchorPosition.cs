@@ -151,12 +151,12 @@ namespace SnapScroll {
 					if ((t /= duration / 2) < 1) return 0.5f * Mathf.Pow(2, 10 * (t - 1));
 					return 0.5f * (-Mathf.Pow(2, -10 * --t) + 2);
 				case Ease.InCirc:
-					return -((float) Mathf.Sqrt(1 - (t /= duration) * t) - 1);
+					return -(Mathf.Sqrt(1 - (t /= duration) * t) - 1);
 				case Ease.OutCirc:
-					return (float)Mathf.Sqrt(1 - (t = t / duration - 1) * t);
+					return Mathf.Sqrt(1 - (t = t / duration - 1) * t);
 				case Ease.InOutCirc:
-					if ((t /= duration / 2) < 1) return -0.5f * ((float) Mathf.Sqrt(1 - t * t) - 1);
-					return 0.5f * ((float) Mathf.Sqrt(1 - (t -= 2) * t) + 1);
+					if ((t /= duration / 2) < 1) return -0.5f * (Mathf.Sqrt(1 - t * t) - 1);
+					return 0.5f * (Mathf.Sqrt(1 - (t -= 2) * t) + 1);
 			}
 
 			return 0;
