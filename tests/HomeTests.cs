@@ -1,4 +1,4 @@
-// The Home scene (issue 7): each job of its menus through the player, then the rules they rest on
+// The Home scene: each job of its menus through the player, then the rules they rest on
 // (FlagRouter's gates, the analysis costs, the timeline fork). Progress is set with the game's own
 // calls before Home is opened from the title.
 using System.Linq;

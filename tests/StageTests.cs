@@ -1,4 +1,4 @@
-// The Stage scene (issue 5): one test per job through the player (tap, click, wait, look), then the
+// The Stage scene: one test per job through the player (tap, click, wait, look), then the
 // rules the jobs rest on: scoring and refunds, cracks, item upgrades, jammer actions, the boss, the
 // turn limit. Stages come from a new save with GameFlags.curFlag().stageNum set before "Stage" loads.
 using System;

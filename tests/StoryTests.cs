@@ -1,4 +1,4 @@
-// Tests of the story scenes (issue 6): an event in Call, its skip, log, tips and replay, the Catch
+// Tests of the story scenes: an event in Call, its skip, log, tips and replay, the Catch
 // card, the chat and the credits, played through the player; then the rules they rest on (the
 // scenario format and its commands, the event queue, the chat slots).
 using System;

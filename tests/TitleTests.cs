@@ -1,4 +1,4 @@
-// The start (issue 4): the title, its start button, the credits panel, save and load, and the fade
+// The start: the title, its start button, the credits panel, save and load, and the fade
 // of a scene change, through the player.
 using System;
 using System.IO;
